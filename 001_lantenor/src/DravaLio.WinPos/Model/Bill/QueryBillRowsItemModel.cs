@@ -1,0 +1,8 @@
+using DravaLio.Infrastructure.Dto.GatewayResDto;
+
+namespace DravaLio.WinPos.Model.Bill
+{
+    public class QueryBillRowsItemModel : QueryBillRowsItem
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace DravaLio.WinPos.Model.Print
+{
+    public class PrintPrintJobsInputDto
+    {
+        public string Ids { get; set; }
+    }
+}

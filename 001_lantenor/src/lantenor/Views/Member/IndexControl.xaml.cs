@@ -1,0 +1,39 @@
+using DravaLio.WinPos.ViewModel.Member;
+using System.Windows;
+using System.Windows.Input;
+
+namespace DravaLio.WinPos.Views.Member
+{
+    /// <summary>
+    /// IndexControl.xaml 的交互逻辑
+    /// </summary>
+    public partial class IndexControl
+    {
+        #region InitProperty
+
+        private IndexControlViewModel _viewModel;
+
+        #endregion
+
+        public IndexControl()
+        {
+            InitializeComponent();
+
+            Loaded += IndexControl_Loaded;
+        }
+
+        private void IndexControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            _viewModel = DataContext as IndexControlViewModel;
+
+            _viewModel.SetView(this);
+
+            _viewModel.AfterViewLoadedInit();
+        }
+
+        private void UIElement_OnManipulationBoundaryFeedback(object sender, ManipulationBoundaryFeedbackEventArgs e)
+        {
+            e.Handled = true;
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using DravaLio.Infrastructure.Dto.GatewayResDto;
+using Jyh.Events.Bus;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace DravaLio.Infrastructure.Print.Device
+{
+    public class BuiltInPrinter : Printer
+    {
+        public BuiltInPrinter(DeviceDto deviceDto) : base(deviceDto)
+        {
+        }
+        public override void ConsumeJob()
+        {
+            Task task = new Task(() =>
+            {
+                while (RequestStopConsumeJob==false)
+                {
+                    var (jobId, cmd) = JobCollection.Take();
+                    var eventArgs = new PrintResultNotifyEventData()
+                    {
+                        JobId = jobId,
+                        Success=false,
+                        ErrorMessage="不支持内置打印机",
+                        DeviceName = DeviceDto.DeviceName 
+                    };
+                    EventBus.Default.Trigger(eventArgs);
+                }
+            });
+            task.Start();
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using DravaLio.Infrastructure.Dto.GatewayResDto;
+using DravaLio.Infrastructure.Func.Extensions;
+using DravaLio.Infrastructure.Print.Device;
+using Jyh.Extensions;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace DravaLio.Infrastructure.Print.Ticket
+{
+    public class PrintAginTicket : IPrintAginTicket
+    {
+        public byte[] GenerateCmd(PrintAginReceiptVo model,string storeName,long serialNumber ,DeviceDto deviceDto)
+        {
+            var printerHandWareArgs = deviceDto.Properties.ToJson<PrinterHandWareArgs>();
+            int lineNumber = printerHandWareArgs.PaperLine;
+            int paperWidth = printerHandWareArgs.PaperWidth;
+            List<byte> bytes = new List<byte>();
+            for (int i = 0; i < 1; i++)
+            {
+                List<byte[]> cmdContent = new List<byte[]>
+                {
+                    EscPosCmd.Init,
+                    EscPosCmd.NewLines(1),
+                    ("流水号：" + serialNumber.ToString()).Utf8ToGb2312(),
+                    EscPosCmd.NewLines(1),
+                    ("订单号：" + model.OrderNumber).Utf8ToGb2312(),
+                    EscPosCmd.NewLines(1),
+                };
+
+                cmdContent.Add(EscPosCmd.DoubleHeightWidth);
+                cmdContent.Add(("桌号：" + model.TableNum).Utf8ToGb2312());
+                cmdContent.Add(EscPosCmd.UnDoubleHeightWidth);
+                cmdContent.Add(EscPosCmd.NewLines(1));
+                cmdContent.Add(("下单时间：" + model.CreateTime.ToDateTime().AddHours(8).ToString()).Utf8ToGb2312());
+                cmdContent.Add(EscPosCmd.NewLines(1));
+                cmdContent.Add((paperWidth == 80 ? "------------------------------------------------" : "-------------------------------").Utf8ToGb2312());
+
+
+                foreach (var item in model.ReceiptCommodityTypes)
+                {
+                    //打印商品类别名称
+                    cmdContent.Add(EscPosCmd.AlignCenter);
+                    cmdContent.Add(EscPosCmd.DoubleHeightWidth);
+                    cmdContent.Add(("-" + item.CommodityTypeName + "-").Utf8ToGb2312());
+                    cmdContent.Add(EscPosCmd.UnDoubleHeightWidth);
+                    cmdContent.Add(EscPosCmd.NewLines(1));
+                    //打印类别头
+                    cmdContent.Add(EscPosCmd.AlignLeft); 
+                    int num1 = paperWidth == 80 ? (int)Math.Floor(6 * 4 * 1.5) : (int)Math.Floor(6 * 2 * 2.0);
+                    int num2 = paperWidth == 80 ? (int)Math.Floor(6 * 2 * 1.0) : (int)Math.Floor(4 * 4 * 0.5);
+                    cmdContent.Add((("品名".FillRight(num1) + "数量".FillRight(num2))).Utf8ToGb2312());
+                    foreach (var item2 in item.ReceiptCommodities)
+                    {
+                        cmdContent.Add(EscPosCmd.NewLines(1));
+                        cmdContent.Add(EscPosCmd.DoubleHeightWidth);
+                        cmdContent.Add(item2.Name.Utf8ToGb2312());
+                        cmdContent.Add(EscPosCmd.UnDoubleHeightWidth);
+                        cmdContent.Add(EscPosCmd.NewLines(1));
+                        string num5 = $"{item2.GoodsCount-item2.RefundCount}{item2.UnitMeasurement}";
+                        cmdContent.Add(((string.Empty).FillRight(num1) + num5.FillRight(num2)).Utf8ToGb2312()); 
+                    }
+
+                    cmdContent.Add(EscPosCmd.NewLines(1));
+                    cmdContent.Add((paperWidth == 80 ? "------------------------------------------------" : "-------------------------------").Utf8ToGb2312());
+                }
+
+
+                cmdContent.Add(EscPosCmd.NewLines(1));
+                cmdContent.Add(("打印时间：" + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss")).Utf8ToGb2312());
+                cmdContent.Add(EscPosCmd.NewLines(1));
+                cmdContent.Add(($"[第{model.AgainPrintNum}次打印]").Utf8ToGb2312());
+                cmdContent.Add(EscPosCmd.NewLines(lineNumber));
+                cmdContent.Add(EscPosCmd.CutPaper);
+
+                var cmd = EscPosCmd.ComposeCommandSequence(cmdContent);
+                bytes.AddRange(cmd);
+            }
+            return bytes.ToArray();
+        }
+    }
+}
