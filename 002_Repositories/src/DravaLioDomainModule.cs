@@ -1,11 +1,11 @@
-using Jyh.Modules;
-using Jyh.Reflection.Extensions;
+using Abp.Modules;
+using Abp.Reflection.Extensions;
 using DravaLio.Infrastructure;
 
 namespace DravaLio.Domain
 {
     [DependsOn(typeof(DravaLioInfrastructureModule))]
-    public class DravaLioDomainModule : JyhModule
+    public class DravaLioDomainModule : AbpModule
     {
         public override void Initialize()
         {

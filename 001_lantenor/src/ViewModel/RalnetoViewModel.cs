@@ -6,7 +6,7 @@ using System.Windows.Media;
 using Castle.Core.Logging;
 using DravaLio.WinPos.Model;
 using GalaSoft.MvvmLight;
-using Lanvarex.Dependency;
+using Abp.Dependency;
 using Newtonsoft.Json;
 
 namespace DravaLio.WinPos.ViewModel

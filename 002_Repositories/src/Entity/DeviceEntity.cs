@@ -1,6 +1,6 @@
 namespace DravaLio.Domain.Entity
 {
-    using Jyh.Domain.Entities;
+    using Abp.Domain.Entities;
 
     public class DeviceEntity : Entity<string>
     {

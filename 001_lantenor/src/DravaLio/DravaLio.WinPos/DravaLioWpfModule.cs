@@ -1,13 +1,13 @@
 using DravaLio.Domain;
 using DravaLio.Infrastructure;
 using DravaLio.WinPos.Func;
-using Jyh.Modules;
-using Jyh.Reflection.Extensions;
+using Abp.Modules;
+using Abp.Reflection.Extensions;
 
 namespace DravaLio.WinPos
 {
   [DependsOn(typeof(DravaLioInfrastructureModule), typeof(DravaLioDomainModule))]
-  public class DravaLioWpfModule : JyhModule
+  public class DravaLioWpfModule : AbpModule
   {
     public override void Initialize()
     {

@@ -9,7 +9,7 @@ using DravaLio.Infrastructure.Network;
 using DravaLio.WinPos.Func.Extensions;
 using DravaLio.WinPos.Model.Enum;
 using GalaSoft.MvvmLight.Command;
-using Lanvarex.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.Wine
 {

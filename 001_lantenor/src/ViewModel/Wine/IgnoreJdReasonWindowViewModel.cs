@@ -2,7 +2,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using DravaLio.WinPos.Views.Wine;
 using GalaSoft.MvvmLight.Command;
-using Lanvarex.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.Wine
 {

@@ -5,7 +5,7 @@ using DravaLio.WinPos.Func;
 using DravaLio.WinPos.Model.OrderSheet;
 using DravaLio.WinPos.ViewModel.OrderSheet;
 using DravaLio.WinPos.Controls;
-using Jyh.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.Views.OrderSheet
 {

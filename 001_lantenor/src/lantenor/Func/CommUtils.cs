@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using DravaLio.WinPos.ViewModel.Main;
 using DravaLio.WinPos.ViewModel.Wine;
-using Jyh.Dependency;
+using Abp.Dependency;
 using DravaLio.WinPos.ViewModel.Popup;
 
 namespace DravaLio.WinPos.Func

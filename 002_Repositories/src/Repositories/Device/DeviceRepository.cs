@@ -5,7 +5,7 @@ namespace DravaLio.Domain.Repositories.Device
     using Dapper;
     using Entity;
     using Infrastructure.CoreConsts;
-    using Jyh.Dependency;
+    using Abp.Dependency;
 
     internal class DeviceRepository : IDeviceRepository, ITransientDependency
     {

@@ -1,6 +1,6 @@
 using DravaLio.Domain.Entity;
-using Jyh.Dependency;
-using Jyh.Domain.Repositories;
+using Abp.Dependency;
+using Abp.Domain.Repositories;
 
 namespace DravaLio.Domain.Repositories.Device
 {

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using DravaLio.Domain.Entity;
-using Jyh.Dependency;
-using Jyh.Domain.Repositories;
+using Abp.Dependency;
+using Abp.Domain.Repositories;
 
 namespace DravaLio.Domain.Repositories.PrintJob
 {

@@ -7,9 +7,8 @@ namespace DravaLio.Domain.Repositories.PrintJob
     using Dapper;
     using Entity;
     using Infrastructure.CoreConsts;
-    using Jyh.Dependency;
-    using Jyh.Extensions;
-    using Jyh.Utilities;
+    using Abp.Dependency;
+    using Abp.Extensions;
 
     internal class PrintJobRepository : IPrintJobRepository, ITransientDependency
     {

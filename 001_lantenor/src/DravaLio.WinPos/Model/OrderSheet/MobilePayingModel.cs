@@ -1,6 +1,6 @@
 using DravaLio.WinPos.Model.EventArgs;
 using DravaLio.WinPos.ViewModel;
-using Jyh.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.Model.OrderSheet
 {

@@ -1,11 +1,10 @@
 using DravaLio.Infrastructure.Configuration;
 using DravaLio.Infrastructure.Dto;
-using DravaLio.Infrastructure.Jobs.JobDto;
 using DravaLio.Infrastructure.Network;
 using DravaLio.WinPos.Func;
-using Jyh.AutoMapper;
-using Jyh.BackgroundJobs;
-using Jyh.Dependency;
+using Abp.AutoMapper;
+using Abp.BackgroundJobs;
+using Abp.Dependency;
 using System;
 using Castle.Core.Logging;
 

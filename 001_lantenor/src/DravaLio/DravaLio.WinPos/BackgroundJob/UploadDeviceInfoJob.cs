@@ -1,12 +1,11 @@
 using DravaLio.Infrastructure.Configuration;
 using DravaLio.Infrastructure.Dto;
-using DravaLio.Infrastructure.Jobs.JobDto;
 using DravaLio.Infrastructure.Network;
 using DravaLio.WinPos.Func;
 using DravaLio.WinPos.ViewModel;
-using Jyh.AutoMapper;
-using Jyh.BackgroundJobs;
-using Jyh.Dependency;
+using Abp.AutoMapper;
+using Abp.BackgroundJobs;
+using Abp.Dependency;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;

@@ -7,12 +7,12 @@ using DravaLio.Infrastructure.RealTime.AliYunIot;
 using DravaLio.Infrastructure.RealTime.AliYunIot.Dto;
 using DravaLio.WinPos.Func;
 using DravaLio.WinPos.ViewModel;
-using Jyh.Configuration;
-using Jyh.Dependency;
-using Jyh.Extensions;
-using Jyh.Json;
-using Jyh.Threading.BackgroundWorkers;
-using Jyh.Threading.Timers;
+using Abp.Configuration;
+using Abp.Dependency;
+using Abp.Extensions;
+using Abp.Json;
+using Abp.Threading.BackgroundWorkers;
+using Abp.Threading.Timers;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
@@ -26,7 +26,7 @@ namespace DravaLio.WinPos.BackgroundWorker
     private readonly IMemoryCache _memoryCache;
     private IotDeviceRegisterDeviceResDto _iotDeviceRegisterDeviceResDto;
 
-    public IotConnectGuardBackgroundWorker(JyhTimer timer, IMemoryCache memoryCache, IAliYunIotClient iotClient,
+    public IotConnectGuardBackgroundWorker(AbpTimer timer, IMemoryCache memoryCache, IAliYunIotClient iotClient,
       HttpUtils httpUtils)
       : base(timer)
     {

@@ -2,10 +2,10 @@ using DravaLio.Infrastructure.Configuration;
 using DravaLio.Infrastructure.Dto;
 using DravaLio.Infrastructure.Func;
 using DravaLio.Infrastructure.Network;
-using Jyh.Dependency;
-using Jyh.Extensions;
-using Jyh.Threading.BackgroundWorkers;
-using Jyh.Threading.Timers;
+using Abp.Dependency;
+using Abp.Extensions;
+using Abp.Threading.BackgroundWorkers;
+using Abp.Threading.Timers;
 using System;
 using System.IO;
 
@@ -19,7 +19,7 @@ namespace DravaLio.WinPos.BackgroundWorker
     private readonly string _gZipFile = Path.Combine(@"App_Data\Logs\LogCompress.rar");
 
 
-    public LogUploadBackgroundWorker(JyhTimer timer, HttpUtils httpUtils, IMemoryCache memoryCache) : base(timer)
+    public LogUploadBackgroundWorker(AbpTimer timer, HttpUtils httpUtils, IMemoryCache memoryCache) : base(timer)
     {
       timer.Period = 60 * 1000;
       _httpUtils = httpUtils;

@@ -1,14 +1,13 @@
 using DravaLio.Infrastructure.Configuration;
-using Jyh.Dependency;
-using Jyh.Threading.BackgroundWorkers;
-using Jyh.Threading.Timers;
+using Abp.Dependency;
+using Abp.Threading.BackgroundWorkers;
+using Abp.Threading.Timers;
 using DravaLio.Infrastructure.Dto;
 using DravaLio.Infrastructure.Network;
-using DravaLio.WinPos.ViewModel.Order;
-using Jyh.Extensions;
+using Abp.Extensions;
 using Newtonsoft.Json;
 using DravaLio.WinPos.ViewModel;
-using Jyh.Threading;
+using Abp.Threading;
 using DravaLio.WinPos.Func;
 
 namespace DravaLio.WinPos.BackgroundWorker
@@ -17,7 +16,7 @@ namespace DravaLio.WinPos.BackgroundWorker
   {
     private readonly CommUtils _commUtils;
 
-    public OnLineOrderQueryBackgroundWorker(JyhTimer timer, CommUtils commUtils)
+    public OnLineOrderQueryBackgroundWorker(AbpTimer timer, CommUtils commUtils)
       : base(timer)
     {
       timer.Period = 15 * 1000;

@@ -3,7 +3,7 @@ using DravaLio.WinPos.Func;
 using DravaLio.WinPos.Func.Extensions;
 using DravaLio.WinPos.Model.Wine;
 using DravaLio.WinPos.ViewModel.Wine;
-using Jyh.Dependency;
+using Abp.Dependency;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

@@ -7,7 +7,7 @@ using DravaLio.WinPos.Controls;
 using DravaLio.WinPos.Model.Reserve;
 using DravaLio.WinPos.Views.Reserve;
 using GalaSoft.MvvmLight.Command;
-using Lanvarex.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.Reserve
 {

@@ -16,7 +16,7 @@ using DravaLio.WinPos.MessageBox;
 using DravaLio.WinPos.ViewModel.Bill;
 using DravaLio.WinPos.Views.Wine;
 using GalaSoft.MvvmLight.Command;
-using Lanvarex.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.Wine
 {

@@ -6,10 +6,9 @@ using Castle.Core.Logging;
 using DravaLio.Infrastructure.Dto;
 using DravaLio.Infrastructure.Network;
 using DravaLio.WinPos.Func.Extensions;
-using DravaLio.WinPos.Func.Notification;
 using DravaLio.WinPos.Views.Wine;
 using GalaSoft.MvvmLight.Command;
-using Lanvarex.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.Wine
 {

@@ -15,7 +15,7 @@ using DravaLio.Infrastructure.Network;
 using DravaLio.WinPos.Func.Extensions;
 using DravaLio.WinPos.Views.Goods;
 using GalaSoft.MvvmLight.Command;
-using Jyh.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.Goods
 {

@@ -15,8 +15,8 @@ using DravaLio.WinPos.Func;
 using DravaLio.WinPos.Func.Extensions;
 using DravaLio.WinPos.Views.Login;
 using GalaSoft.MvvmLight.Command;
-using Jyh.Dependency;
-using Jyh.Extensions;
+using Abp.Dependency;
+using Abp.Extensions;
 
 namespace DravaLio.WinPos.ViewModel.Login
 {

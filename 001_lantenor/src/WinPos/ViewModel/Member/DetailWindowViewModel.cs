@@ -18,7 +18,7 @@ namespace DravaLio.WinPos.ViewModel.Member
 
     using Castle.Core.Logging;
 
-    using Jyh.Dependency;
+    using Abp.Dependency;
 
     using GalaSoft.MvvmLight.Command;
 

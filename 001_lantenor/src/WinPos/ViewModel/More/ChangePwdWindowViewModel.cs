@@ -11,7 +11,7 @@ namespace DravaLio.WinPos.ViewModel.More
     using DravaLio.WinPos.Model.More;
     using DravaLio.WinPos.Views.More;
 
-    using Jyh.Dependency;
+    using Abp.Dependency;
 
     using GalaSoft.MvvmLight.Command;
     using System.Threading.Tasks;

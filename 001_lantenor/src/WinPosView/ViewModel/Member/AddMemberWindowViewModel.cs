@@ -10,7 +10,7 @@ using DravaLio.WinPos.Model.Member;
 using DravaLio.WinPos.Views.Member;
 using Castle.Core.Logging;
 using GalaSoft.MvvmLight.Command;
-using Jyh.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.Member
 {

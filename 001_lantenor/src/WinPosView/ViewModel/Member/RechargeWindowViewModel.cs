@@ -16,8 +16,8 @@ using DravaLio.WinPos.Func.Extensions;
 using DravaLio.WinPos.Views.Member;
 using Castle.Core.Logging;
 using GalaSoft.MvvmLight.Command;
-using Jyh.Dependency;
-using Jyh.Extensions;
+using Abp.Dependency;
+using Abp.Extensions;
 using Newtonsoft.Json;
 
 namespace DravaLio.WinPos.ViewModel.Member

@@ -12,7 +12,7 @@ using DravaLio.WinPos.Func.Extensions;
 using DravaLio.WinPos.Model.Wine;
 using DravaLio.WinPos.Views.Wine;
 using Castle.Core.Logging;
-using Jyh.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.Wine
 {

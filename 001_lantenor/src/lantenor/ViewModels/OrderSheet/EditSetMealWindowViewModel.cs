@@ -9,7 +9,7 @@ using DravaLio.WinPos.Func.Extensions;
 using DravaLio.WinPos.Model.OrderSheet;
 using DravaLio.WinPos.Views.OrderSheet;
 using GalaSoft.MvvmLight.Command;
-using Jyh.Dependency;
+using Abp.Dependency;
 using Newtonsoft.Json;
 
 namespace DravaLio.WinPos.ViewModel.OrderSheet

@@ -13,7 +13,7 @@ using DravaLio.WinPos.Model;
 using DravaLio.WinPos.Model.OrderSheet;
 using DravaLio.WinPos.Views.OrderSheet;
 using GalaSoft.MvvmLight.Command;
-using Jyh.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.OrderSheet
 {

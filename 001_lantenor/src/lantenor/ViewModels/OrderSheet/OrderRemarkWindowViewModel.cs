@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using DravaLio.WinPos.Views.OrderSheet;
 using GalaSoft.MvvmLight.Command;
-using Jyh.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.OrderSheet
 {

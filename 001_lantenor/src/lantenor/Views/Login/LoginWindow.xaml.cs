@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using DravaLio.WinPos.Func.Extensions;
-using Lanvarex.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.Views.Login
 {

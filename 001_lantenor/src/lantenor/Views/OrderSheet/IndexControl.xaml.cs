@@ -7,10 +7,9 @@ using DravaLio.Infrastructure.Dto.GatewayResDto.SetMeal;
 using DravaLio.WinPos.Controls;
 using DravaLio.WinPos.Model.OrderSheet;
 using DravaLio.WinPos.ViewModel.OrderSheet;
-using GalaSoft.MvvmLight.Ioc;
 using AutoMapper;
 using DravaLio.WinPos.Func;
-using Jyh.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.Views.OrderSheet
 {

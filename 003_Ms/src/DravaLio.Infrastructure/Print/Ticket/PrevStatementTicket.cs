@@ -4,7 +4,7 @@ namespace DravaLio.Infrastructure.Print.Ticket
     using Device;
     using Dto.GatewayResDto;
     using Func.Extensions;
-    using Jyh.Extensions;
+    using Abp.Extensions;
     using System.Collections.Generic;
     using System.Globalization;
 

@@ -4,7 +4,7 @@ using System.Globalization;
 using DravaLio.Infrastructure.Dto.GatewayResDto;
 using DravaLio.Infrastructure.Func.Extensions;
 using DravaLio.Infrastructure.Print.Device;
-using Jyh.Extensions;
+using Abp.Extensions;
 
 namespace DravaLio.Infrastructure.Print.Ticket
 {

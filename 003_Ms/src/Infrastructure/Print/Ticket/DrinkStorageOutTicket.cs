@@ -5,7 +5,7 @@ using System.Linq;
 using DravaLio.Infrastructure.Dto.GatewayResDto;
 using DravaLio.Infrastructure.Func.Extensions;
 using DravaLio.Infrastructure.Print.Device;
-using Jyh.Extensions;
+using Abp.Extensions;
 
 namespace DravaLio.Infrastructure.Print.Ticket
 {

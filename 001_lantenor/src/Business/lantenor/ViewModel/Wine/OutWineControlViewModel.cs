@@ -16,7 +16,7 @@ namespace DravaLio.WinPos.ViewModel.Wine
     using Func;
     using Func.Extensions;
     using System.Collections.ObjectModel;
-    using Jyh.Dependency;
+    using Abp.Dependency;
     using Views.Wine;
     using Views;
     using Application = System.Windows.Application;

@@ -12,7 +12,7 @@ namespace DravaLio.WinPos.ViewModel.Wine
     using System.Collections.ObjectModel;
     using Func;
     using Func.Extensions;
-    using Jyh.Dependency;
+    using Abp.Dependency;
     using Views.Wine;
 
     public class OutWineQueryControlViewModel : RalnetoViewModel,ITransientDependency

@@ -10,7 +10,7 @@ using DravaLio.Infrastructure.PInvoke;
 using DravaLio.WinPos.Controls;
 using DravaLio.WinPos.ViewModel.Popup;
 using DravaLio.WinPos.Views.Main;
-using Jyh.Dependency;
+using Abp.Dependency;
 using Application = System.Windows.Application;
 
 namespace DravaLio.WinPos.Views.Popup

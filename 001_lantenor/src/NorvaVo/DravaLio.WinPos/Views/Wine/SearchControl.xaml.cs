@@ -1,11 +1,10 @@
 using System.Windows;
 using System.Windows.Input;
-using DravaLio.Infrastructure.Extensions;
 using DravaLio.WinPos.Controls;
 using DravaLio.WinPos.Func;
 using DravaLio.WinPos.Func.Extensions;
 using DravaLio.WinPos.ViewModel.Wine;
-using Jyh.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.Views.Wine
 {

@@ -4,7 +4,7 @@ using DravaLio.WinPos.Controls;
 using DravaLio.WinPos.Func;
 using DravaLio.WinPos.Func.Extensions;
 using DravaLio.WinPos.ViewModel.Wine;
-using Jyh.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.Views.Wine
 {

@@ -13,14 +13,12 @@ using DravaLio.Infrastructure.Dto.GatewayResDto;
 using DravaLio.Infrastructure.Network;
 using DravaLio.WinPos.Func;
 using DravaLio.WinPos.Func.Extensions;
-using DravaLio.WinPos.Func.Notification;
-using DravaLio.WinPos.Func.Template;
 using DravaLio.WinPos.Model.Bill;
 using DravaLio.WinPos.MessageBox;
 using DravaLio.WinPos.Views.Shift;
 using DravaLio.WinPos.Views.SplashScreen;
 using GalaSoft.MvvmLight.Command;
-using Lanvarex.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.Shift
 {

@@ -18,8 +18,8 @@ using DravaLio.WinPos.Model.OrderSheet;
 using DravaLio.WinPos.Views.OrderSheet;
 using Castle.Core.Logging;
 using GalaSoft.MvvmLight.Command;
-using Jyh;
-using Jyh.Dependency;
+using Abp;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.OrderSheet
 {

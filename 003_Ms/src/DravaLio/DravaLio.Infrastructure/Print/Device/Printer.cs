@@ -5,8 +5,8 @@ using Castle.Core.Logging;
 using DravaLio.Infrastructure.Dto.GatewayResDto;
 using DravaLio.Infrastructure.Func.Extensions;
 using DravaLio.Infrastructure.PInvoke;
-using Jyh.Dependency;
-using Jyh.Events.Bus;
+using Abp.Dependency;
+using Abp.Events.Bus;
 
 namespace DravaLio.Infrastructure.Print.Device
 {

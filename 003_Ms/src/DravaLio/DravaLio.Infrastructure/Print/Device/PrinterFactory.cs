@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using Castle.Core.Logging;
 using DravaLio.Infrastructure.Dto.GatewayResDto;
 using DravaLio.Infrastructure.Func.Extensions;
-using Jyh.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.Infrastructure.Print.Device
 {

@@ -10,13 +10,12 @@ using DravaLio.Infrastructure.Configuration;
 using DravaLio.Infrastructure.Dto;
 using DravaLio.Infrastructure.Dto.GatewayResDto;
 using DravaLio.Infrastructure.Network;
-using DravaLio.Infrastructure.Resource;
 using DravaLio.WinPos.Func.Extensions;
 using DravaLio.WinPos.Model.OrderSheet;
 using DravaLio.WinPos.ValidationRule;
 using Castle.Core.Logging;
 using GalaSoft.MvvmLight.Command;
-using Jyh.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.Bill
 {

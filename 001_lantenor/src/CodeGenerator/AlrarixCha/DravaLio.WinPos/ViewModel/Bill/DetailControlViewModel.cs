@@ -5,13 +5,12 @@ using System.Windows.Input;
 using DravaLio.Infrastructure.Dto;
 using DravaLio.Infrastructure.Dto.GatewayResDto;
 using DravaLio.Infrastructure.Network;
-using DravaLio.Infrastructure.Resource;
 using DravaLio.WinPos.Func;
 using DravaLio.WinPos.Func.Extensions;
 using DravaLio.WinPos.Views.Bill;
 using Castle.Core.Logging;
 using GalaSoft.MvvmLight.Command;
-using Jyh.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.Bill
 {

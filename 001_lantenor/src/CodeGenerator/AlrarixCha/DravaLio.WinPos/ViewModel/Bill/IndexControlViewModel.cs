@@ -10,7 +10,6 @@ using DravaLio.Infrastructure.Configuration;
 using DravaLio.Infrastructure.Dto;
 using DravaLio.Infrastructure.Dto.GatewayResDto;
 using DravaLio.Infrastructure.Network;
-using DravaLio.Infrastructure.Resource;
 using DravaLio.WinPos.Func;
 using DravaLio.WinPos.Func.Extensions;
 using DravaLio.WinPos.Model.Enum;
@@ -18,7 +17,7 @@ using DravaLio.WinPos.ValidationRule;
 using DravaLio.WinPos.Views.Bill;
 using Castle.Core.Logging;
 using GalaSoft.MvvmLight.Command;
-using Jyh.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.Bill
 {

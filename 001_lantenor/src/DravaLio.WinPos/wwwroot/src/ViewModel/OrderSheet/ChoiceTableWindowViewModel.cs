@@ -16,7 +16,7 @@ using DravaLio.WinPos.MessageBox;
 using DravaLio.WinPos.Model.OrderSheet;
 using Castle.Core.Logging;
 using GalaSoft.MvvmLight.Command;
-using Jyh.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.OrderSheet
 {

@@ -2,7 +2,7 @@ using System.Windows.Input;
 using DravaLio.WinPos.Model.OrderSheet;
 using DravaLio.WinPos.Views.OrderSheet;
 using GalaSoft.MvvmLight.Command;
-using Jyh.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.OrderSheet
 {

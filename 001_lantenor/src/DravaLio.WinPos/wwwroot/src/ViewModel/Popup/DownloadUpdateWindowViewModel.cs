@@ -8,7 +8,7 @@ using System.Windows.Input;
 using DravaLio.WinPos.Func.Extensions;
 using DravaLio.WinPos.Views.Popup;
 using GalaSoft.MvvmLight.Command;
-using Jyh.Dependency;
+using Abp.Dependency;
 
 namespace DravaLio.WinPos.ViewModel.Popup
 {

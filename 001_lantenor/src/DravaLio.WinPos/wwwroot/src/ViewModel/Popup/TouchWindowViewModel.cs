@@ -9,7 +9,7 @@ using DravaLio.Infrastructure.Network;
 using DravaLio.WinPos.Func;
 using Castle.Core.Logging;
 using GalaSoft.MvvmLight.Command;
-using Jyh.Dependency;
+using Abp.Dependency;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 

@@ -20,7 +20,7 @@ using DravaLio.WinPos.Views;
 using DravaLio.WinPos.Views.Wine;
 using DravaLio.WinPos.ViewModel;
 using GalaSoft.MvvmLight.Command;
-using Jyh.Dependency;
+using Abp.Dependency;
 using AutoMapper;
 
 

@@ -1,5 +1,5 @@
 using DravaLio.Infrastructure.Dto.GatewayResDto;
-using Jyh.Events.Bus;
+using Abp.Events.Bus;
 using System.Linq;
 using System.Threading.Tasks;
 

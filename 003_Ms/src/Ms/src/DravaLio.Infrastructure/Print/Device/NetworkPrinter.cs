@@ -1,6 +1,6 @@
 using DravaLio.Infrastructure.Dto.GatewayResDto;
 using DravaLio.Infrastructure.Func.Extensions;
-using Jyh.Events.Bus;
+using Abp.Events.Bus;
 using System;
 using System.Linq;
 using System.Net.Sockets;

@@ -1,7 +1,7 @@
 using DravaLio.Infrastructure.Dto.GatewayResDto;
 using DravaLio.Infrastructure.Func.Extensions;
 using DravaLio.Infrastructure.Print.Device;
-using Jyh.Extensions;
+using Abp.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -23,8 +23,8 @@ using DravaLio.WinPos.Func.Extensions;
 using DravaLio.WinPos.Model.Print;
 using Castle.Core.Logging;
 using GalaSoft.MvvmLight.Command;
-using Jyh.Dependency;
-using Jyh.Extensions;
+using Abp.Dependency;
+using Abp.Extensions;
 
 namespace DravaLio.WinPos.ViewModel.Print
 {

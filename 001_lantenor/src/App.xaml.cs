@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace DravaLio.WinPos
+{
+    public partial class App : Application
+    {
+    }
+}
