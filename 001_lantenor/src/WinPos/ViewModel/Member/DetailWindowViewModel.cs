@@ -9,6 +9,7 @@ namespace DravaLio.WinPos.ViewModel.Member
     using System.Windows.Input;
     using DravaLio.Infrastructure.Configuration;
     using DravaLio.Infrastructure.Dto;
+    using GatewayResDto = DravaLio.Infrastructure.Dto.GatewayResDto;
     using DravaLio.Infrastructure.Func.Extensions;
     using DravaLio.Infrastructure.Network;
     using DravaLio.WinPos.Func.Extensions;
