@@ -10,6 +10,7 @@ namespace DravaLio.Domain
         public override void Initialize()
         {
             IocManager.RegisterAssemblyByConvention(typeof(DravaLioDomainModule).GetAssembly());
+            DatabaseInitializer.EnsureCreated();
         }
     }
 }

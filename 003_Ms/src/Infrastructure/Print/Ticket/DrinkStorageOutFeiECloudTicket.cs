@@ -17,7 +17,7 @@ namespace DravaLio.Infrastructure.Print.Ticket
             var paperType = args.PaperWidth;
 
             var result = "<CB>" + storeName + "</CB><BR>";
-            result = result + "<C>存酒单</C><BR>";
+            result = result + "<C>取酒单</C><BR>";
             result = result + (paperType == 80 ? "------------------------------------------------" : "-------------------------------") + "<BR>";
 
             result = result + ($"流水号:{serialNumber}<BR>");

@@ -1,5 +1,6 @@
 using DravaLio.Infrastructure.Dto.GatewayResDto;
 using Abp.Events.Bus;
+using System;
 using System.Linq;
 using System.Threading.Tasks;
 
