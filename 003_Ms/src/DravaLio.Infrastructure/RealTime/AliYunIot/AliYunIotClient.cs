@@ -39,8 +39,7 @@ namespace DravaLio.Infrastructure.RealTime.AliYunIot
                 var clientId = para.DeviceName;
                 var timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
                 var content = $"clientId{clientId}deviceName{para.DeviceName}productKey{para.ProductKey}timestamp{timestamp}";
-                using var hmac = new HMACSHA1(Encoding.UTF8.GetBytes(para.DeviceSecret));
-                var password = Convert.ToHexStringLower(hmac.ComputeHash(Encoding.UTF8.GetBytes(content)));
+                var password = Convert.ToHexStringLower(HMACSHA1.HashData(Encoding.UTF8.GetBytes(para.DeviceSecret), Encoding.UTF8.GetBytes(content)));
 
                 var host = ConfigurationManager.AppSettings["IotHost"].Replace("{ProductKey}", para.ProductKey);
                 int? port = int.TryParse(ConfigurationManager.AppSettings["IotPort"], out var p) ? p : null;
