@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace DravaLio.WinPos.Controls
+{
+    public class CornerTextBox : TextBox
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace DravaLio.WinPos.Controls
+{
+    public class PageChangedEventArgs : RoutedEventArgs
+    {
+        public PageChangedEventArgs(RoutedEvent routedEvent, object source) : base(routedEvent, source)
+        {
+        }
+    }
+}

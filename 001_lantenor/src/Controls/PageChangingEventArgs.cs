@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace DravaLio.WinPos.Controls
+{
+    public class PageChangingEventArgs : RoutedEventArgs
+    {
+    }
+}
