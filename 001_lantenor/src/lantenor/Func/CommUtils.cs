@@ -50,7 +50,7 @@ namespace DravaLio.WinPos.Func
             _deviceRepository = deviceRepository;
         }
 
-        public void ShowKeyboard(FrameworkElement frameworkElement, string alignment = "CenterBottom",
+        public void ShowKeyboard(FrameworkElement frameworkElement, string position = "CenterBottom",
             double offSetLeft = 0, double offsetTop = 0)
         {
             IntPtr hwnd = IntPtr.Zero;
@@ -80,7 +80,7 @@ namespace DravaLio.WinPos.Func
                     offsetTop = offsetTop,
                     width = frameworkElement.ActualWidth,
                     height = frameworkElement.ActualHeight,
-                    alignment
+                    alignment = position
                 }
             };
             var json = JsonConvert.SerializeObject(data);

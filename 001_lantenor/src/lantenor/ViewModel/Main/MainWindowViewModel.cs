@@ -52,7 +52,7 @@ namespace DravaLio.WinPos.ViewModel.Main
                 ClickCloseBtnMinForm = clickCloseBtnMinForm;
             }
 
-            DispatcherTimer dispatcherTimer = new DispatcherTimer(DispatcherPriority.ApplicationIdle);
+            DispatcherTimer dispatcherTimer = new DispatcherTimer(DispatcherPriority.ApplicationIdle) { Interval = TimeSpan.FromSeconds(1) };
             dispatcherTimer.Tick += (object sender, EventArgs e) => { TimeNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"); };
             dispatcherTimer.Start();
         }
@@ -333,6 +333,32 @@ namespace DravaLio.WinPos.ViewModel.Main
                     IconWidth = 18,
                     IconHeight = 18,
                     Title = _memoryCache.Routers.First(m => m.Perms == "cs_print").MenuName
+                };
+                ItemModels.Add(menu);
+            }
+            if (_memoryCache.Routers.Any(m => m.Perms == "cs_tp1"))
+            {
+                //预订
+                var menu = new MenuItemModel()
+                {
+                    Perms = "cs_tp1",
+                    Icon = "M128 192h768v704H128z m64 64v576h640V256z M320 128h64v128h-64z m320 0h64v128h-64z M192 384h640v64H192z",
+                    IconWidth = 18,
+                    IconHeight = 18,
+                    Title = _memoryCache.Routers.First(m => m.Perms == "cs_tp1").MenuName
+                };
+                ItemModels.Add(menu);
+            }
+            if (_memoryCache.Routers.Any(m => m.Perms == "cs_more"))
+            {
+                //更多
+                var menu = new MenuItemModel()
+                {
+                    Perms = "cs_more",
+                    Icon = "M192 512a64 64 0 1 0 128 0 64 64 0 1 0-128 0z m256 0a64 64 0 1 0 128 0 64 64 0 1 0-128 0z m256 0a64 64 0 1 0 128 0 64 64 0 1 0-128 0z",
+                    IconWidth = 18,
+                    IconHeight = 18,
+                    Title = _memoryCache.Routers.First(m => m.Perms == "cs_more").MenuName
                 };
                 ItemModels.Add(menu);
             }

@@ -23,5 +23,10 @@ namespace DravaLio.WinPos.Views.Popup
             _viewModel = DataContext as DownloadUpdateWindowViewModel;
             _viewModel.SetView(this);
         }
+
+        private void DownloadButton_Click(object sender, RoutedEventArgs e)
+        {
+            _viewModel.DownloadFile();
+        }
     }
 }

@@ -28,6 +28,7 @@ namespace DravaLio.WinPos.Views.Popup
         public TouchWindow()
         {
             _appConfigManager = IocManager.Instance.Resolve<IAppConfigManager>();
+            Logger = IocManager.Instance.Resolve<ILoggerFactory>().Create(typeof(TouchWindow));
             InitializeComponent();
         }
         /// <summary>
