@@ -28,5 +28,7 @@ namespace DravaLio.Infrastructure.Dto.GatewayResDto
         public decimal TotalAmt { get; set; }
 
         public decimal TotalReAmt { get; set; }
+
+        public SettleBill2PayType SettleBill2PayType { get; set; }
     }
 }
