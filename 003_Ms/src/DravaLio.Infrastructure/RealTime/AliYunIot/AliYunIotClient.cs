@@ -37,7 +37,7 @@ namespace DravaLio.Infrastructure.RealTime.AliYunIot
             try
             {
                 var clientId = para.DeviceName;
-                var timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+                var timestamp = DateTime.Now.TimeStamp();
                 var content = $"clientId{clientId}deviceName{para.DeviceName}productKey{para.ProductKey}timestamp{timestamp}";
                 var password = Convert.ToHexStringLower(HMACSHA1.HashData(Encoding.UTF8.GetBytes(para.DeviceSecret), Encoding.UTF8.GetBytes(content)));
 
