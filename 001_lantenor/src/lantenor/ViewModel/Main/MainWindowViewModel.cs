@@ -16,6 +16,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
+using System.Threading.Tasks;
+using DravaLio.Infrastructure.Dto;
+using DravaLio.Infrastructure.Network;
+using DravaLio.WinPos.Model.Const;
+using DravaLio.WinPos.Model.Update;
+using DravaLio.WinPos.ViewModel.Popup;
 
 namespace DravaLio.WinPos.ViewModel.Main
 {
@@ -195,6 +201,50 @@ namespace DravaLio.WinPos.ViewModel.Main
             {
                 new Views.Popup.TouchWindow().Show();
             }
+        }
+
+        /// <summary>
+        /// 向服务端查询本程序的最新版本,版本不同时弹出下载更新窗口
+        /// </summary>
+        internal void CheckUpdate()
+        {
+            Task.Factory.StartNew(() =>
+            {
+                try
+                {
+                    var input = new GatewayInputDto(ServicesEnum.DravaLio)
+                    {
+                        action = "v1/version/findLatest",
+                        privateData = new { appName = StringDef.MainProcessFileName }
+                    };
+                    var res = IocManager.Instance.Resolve<HttpUtils>().JsonInvoke<UpdateContract>(input);
+                    var localVersion = GlobalStatics.Instance.FileVersion;
+                    if (!res.IsOk() || res.data?.Version == null || res.data.Version.ToString() == localVersion)
+                    {
+                        return;
+                    }
+
+                    App.Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        var window = new Views.Popup.DownloadUpdateWindow
+                        {
+                            Owner = GetView<Views.Main.MainWindow>(),
+                            WindowStartupLocation = WindowStartupLocation.CenterOwner
+                        };
+                        var vm = (DownloadUpdateWindowViewModel)window.DataContext;
+                        vm.LocalVersion = localVersion;
+                        vm.LatestVersion = res.data.Version.ToString();
+                        vm.UpdateContent = res.data.Update_content;
+                        vm.DownUrl = res.data.Down_url;
+                        vm.Hash = res.data.Hash;
+                        window.ShowDialog();
+                    }));
+                }
+                catch (Exception ex)
+                {
+                    Logger.Error("MainWindowViewModel.CheckUpdate Exception:" + ex.Message, ex);
+                }
+            });
         }
 
         /// <summary>

@@ -60,6 +60,8 @@ namespace DravaLio.WinPos.Views.Main
             _viewModel?.ShowTouchWindow();
 
             _viewModel.AddBackgroundWorks();
+
+            _viewModel.CheckUpdate();
         }
 
         //菜单点击
