@@ -1,6 +1,4 @@
 using DravaLio.Infrastructure.Configuration;
-using DravaLio.Infrastructure.Consts;
-using DravaLio.Infrastructure.Dto.CsCommon;
 using DravaLio.Infrastructure.Dto.GatewayResDto;
 using DravaLio.WinPos.Func;
 using DravaLio.WinPos.Func.Extensions;
