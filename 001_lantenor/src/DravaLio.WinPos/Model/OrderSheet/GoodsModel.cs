@@ -1,7 +1,10 @@
+using Abp.AutoMapper;
+using DravaLio.Infrastructure.Dto.GatewayResDto;
 using DravaLio.WinPos.ViewModel;
 
 namespace DravaLio.WinPos.Model.OrderSheet
 {
+    [AutoMapFrom(typeof(MallCommodityGetAllCommodityByStoreIdResDto))]
     public class GoodsModel : RalnetoViewModel
     {
         public GoodsModel(SetMealGroup ownerGoodsGroup)
