@@ -331,7 +331,7 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
                 App.Dispatcher.Invoke(() =>
                 {
                     bookTableModel.RemoteOrder = gatewayRes.data;
-                    ResetLocalOrder(bookTableModel.LocalOrder, gatewayRes.data);
+                    ResetLocalOrder(bookTableModel);
                     SelectedBookTableModel = bookTableModel;
                 });
             }
@@ -349,8 +349,10 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
         /// <summary>
         ///     用远程订单重建已下单的菜品和套餐,未下单(TEMP)的保留
         /// </summary>
-        private static void ResetLocalOrder(LocalOrder localOrder, MallPayOrderQueryMallPayOrderByTableResDto remoteOrder)
+        private static void ResetLocalOrder(BookTableModel bookTableModel)
         {
+            var localOrder = bookTableModel.LocalOrder;
+            var remoteOrder = bookTableModel.RemoteOrder;
             localOrder.SelectedGoodsGroup = null;
             foreach (var setMealGroup in localOrder.SetMealGroups.Where(m => !m.IsNullSetMealGroup && m.Status != Temp).ToArray())
             {
@@ -370,64 +372,60 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
             }
 
             var index = 0;
-            foreach (var item in remoteOrder.MallPayOrderDetails ?? Enumerable.Empty<MallPayOrderDetailsItem>())
+            foreach (var item in remoteOrder.Commodities ?? Enumerable.Empty<OrderCommodityItem>())
             {
-                nullSetMealGroup.AllGoodsModels.Insert(index++, new GoodsModel(nullSetMealGroup)
-                {
-                    Id = item.Id,
-                    MallCommondity = item.MallCommodity,
-                    Name = item.CommodityName,
-                    GoodsCount = item.GoodsCount,
-                    GoodsStatus = Confirm,
-                    GoodsType = item.GoodsType,
-                    Remark = item.Remark,
-                    UnitOriginalPrice = item.UnitOriginalPrice,
-                    UnitDiscountedPrice = item.UnitDiscountedPrice,
-                    SubtotalOriginalPrice = item.TotalOriginalPrice,
-                    SubtotalDiscountedPrice = item.TotalDiscountedPrice,
-                    ApprovalStatus = item.ApprovalStatus,
-                    IsPay = item.IsPay,
-                    PayOderDetailId = item.PayOrderDetailId
-                });
+                nullSetMealGroup.AllGoodsModels.Insert(index++, ToGoodsModel(nullSetMealGroup, item));
             }
 
             index = 1;
-            foreach (var setMeal in remoteOrder.SetMeals ?? Enumerable.Empty<SetMealsItem>())
+            foreach (var setMeal in remoteOrder.SetMeals ?? Enumerable.Empty<OrderSetMealItem>())
             {
                 var setMealGroup = new SetMealGroup(localOrder, null)
                 {
                     SetMealId = setMeal.SetMealId,
                     SetMealName = setMeal.SetMealName,
                     Price = setMeal.Price,
-                    Num = setMeal.SetMealCount,
-                    SubtotalPrice = setMeal.TotalPrice,
+                    Num = setMeal.Num,
                     SerialNum = setMeal.SerialNum,
                     Status = Confirm
                 };
-                foreach (var item in setMeal.SetMealCommodities ?? Enumerable.Empty<SetMealCommoditiesItem>())
+                foreach (var item in setMeal.Commodities ?? Enumerable.Empty<OrderCommodityItem>())
                 {
-                    setMealGroup.AllGoodsModels.Add(new GoodsModel(setMealGroup)
-                    {
-                        Id = item.Id,
-                        MallCommondity = item.MallCommodity,
-                        Name = item.CommodityName,
-                        NamePrefix = item.SetMealAddNum > 0 ? "[加]" : item.Replace ? "[替]" : null,
-                        GoodsCount = item.GoodsCount,
-                        GoodsStatus = Confirm,
-                        SetMealReplace = item.Replace,
-                        UnitDiscountedPrice = item.SetMealAddPrice,
-                        SubtotalDiscountedPrice = item.SetMealAddPrice,
-                        IsPay = item.IsPay,
-                        PayOderDetailId = item.PayOrderDetailId
-                    });
+                    setMealGroup.AllGoodsModels.Add(ToGoodsModel(setMealGroup, item));
                 }
 
                 localOrder.SetMealGroups.Insert(index++, setMealGroup);
             }
 
             localOrder.OrderRemark = remoteOrder.Remark;
-            localOrder.PayMoney = remoteOrder.PayMoney;
-            CalcLocalOrder(localOrder);
+            CalcLocalOrder(bookTableModel);
+        }
+
+        /// <summary>
+        ///     远程订单的菜品转为已下单的本地菜品
+        /// </summary>
+        private static GoodsModel ToGoodsModel(SetMealGroup setMealGroup, OrderCommodityItem item)
+        {
+            var addNum = item.SetMealAddNum.GetValueOrDefault();
+            return new GoodsModel(setMealGroup)
+            {
+                Id = item.Id,
+                MallCommondity = item.MallCommondity,
+                SetMealCommodityId = item.SetMealCommodityId,
+                Name = item.Name,
+                NamePrefix = addNum > 0 ? "[加]" : item.SetMealReplace ? "[替]" : null,
+                GoodsCount = item.GoodsCount,
+                MirrorMealsItemGoodsCount = item.GoodsCount - addNum,
+                GoodsStatus = Confirm,
+                GoodsType = item.GoodsType,
+                ApprovalStatus = item.ApprovalStatus,
+                Remark = item.Remark,
+                UnitOriginalPrice = item.UnitOriginalPrice,
+                UnitDiscountedPrice = item.UnitDiscountedPrice,
+                IsPay = item.IsPay,
+                PayOderDetailId = item.PayOderDetailId,
+                SetMealReplace = item.SetMealReplace
+            };
         }
 
         #endregion
@@ -505,7 +503,7 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
             }
 
             setMealGroup.SelectedGoodsModel = goodsModel;
-            CalcLocalOrder(localOrder);
+            CalcLocalOrder(SelectedBookTableModel);
         }
 
         /// <summary>
@@ -537,13 +535,12 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
                     {
                         SetMealCommodityId = mealsItem.Id,
                         MallCommondity = mealsItem.MallCommodityId,
-                        Name = mealsItem.Name,
+                        Name = mealsItem.CommodityName,
                         NamePrefix = addNum > 0 ? "[加]" : null,
                         GoodsCount = mealsItem.CurrentNum,
                         MirrorMealsItemGoodsCount = mealsItem.Num,
                         GoodsStatus = Temp,
-                        UnitDiscountedPrice = mealsItem.AddedPrice,
-                        SubtotalDiscountedPrice = addNum > 0 ? mealsItem.AddedPrice * addNum : 0
+                        UnitDiscountedPrice = mealsItem.AddedPrice
                     });
                 }
 
@@ -553,50 +550,61 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
                     {
                         SetMealCommodityId = replaceMealsItem.Id,
                         MallCommondity = replaceMealsItem.MallCommodityId,
-                        Name = replaceMealsItem.Name,
+                        Name = replaceMealsItem.CommodityName,
                         NamePrefix = "[替]",
                         GoodsCount = replaceMealsItem.CurrentNum,
                         MirrorMealsItemGoodsCount = replaceMealsItem.Num,
                         GoodsStatus = Temp,
                         SetMealReplace = true,
-                        UnitDiscountedPrice = replaceMealsItem.AddedPrice,
-                        SubtotalDiscountedPrice = replaceMealsItem.AddedPrice
+                        UnitDiscountedPrice = replaceMealsItem.AddedPrice
                     });
                 }
             }
 
-            CalcLocalOrder(setMealGroup.OwnerLocalOrder);
+            CalcLocalOrder(SelectedBookTableModel);
         }
 
         /// <summary>
-        ///     计算未下单菜品的小计和订单的金额
+        ///     计算菜品和套餐的小计;订单金额为远程订单的金额加上未下单的菜品和套餐
         /// </summary>
-        private static void CalcLocalOrder(LocalOrder localOrder)
+        private static void CalcLocalOrder(BookTableModel bookTableModel)
         {
+            var localOrder = bookTableModel.LocalOrder;
+            decimal tempOriginalPrice = 0, tempDiscountedPrice = 0;
             foreach (var setMealGroup in localOrder.SetMealGroups)
             {
+                foreach (var goodsModel in setMealGroup.AllGoodsModels)
+                {
+                    //套餐内只计加点/替换的加价
+                    var count = setMealGroup.IsNullSetMealGroup ? goodsModel.GoodsCount
+                        : goodsModel.SetMealReplace ? 1 : Math.Max(0, goodsModel.GoodsCount - goodsModel.MirrorMealsItemGoodsCount);
+                    goodsModel.SubtotalOriginalPrice = goodsModel.UnitOriginalPrice * count;
+                    goodsModel.SubtotalDiscountedPrice = goodsModel.GoodsType == "GIVE" ? 0 : goodsModel.UnitDiscountedPrice * count;
+                }
+
                 if (setMealGroup.IsNullSetMealGroup)
                 {
-                    foreach (var goodsModel in setMealGroup.AllGoodsModels.Where(m => m.GoodsStatus == Temp))
-                    {
-                        goodsModel.SubtotalOriginalPrice = goodsModel.UnitOriginalPrice * goodsModel.GoodsCount;
-                        goodsModel.SubtotalDiscountedPrice = goodsModel.GoodsType == "GIVE" ? 0 : goodsModel.UnitDiscountedPrice * goodsModel.GoodsCount;
-                    }
-
                     setMealGroup.SubtotalPrice = setMealGroup.AllGoodsModels.Sum(m => m.SubtotalDiscountedPrice);
+                    var tempGoodsModels = setMealGroup.AllGoodsModels.Where(m => m.GoodsStatus == Temp).ToArray();
+                    tempOriginalPrice += tempGoodsModels.Sum(m => m.SubtotalOriginalPrice);
+                    tempDiscountedPrice += tempGoodsModels.Sum(m => m.SubtotalDiscountedPrice);
+                    continue;
                 }
-                else if (setMealGroup.Status == Temp)
+
+                setMealGroup.SubtotalPrice = (setMealGroup.Price.GetValueOrDefault() +
+                                              setMealGroup.AllGoodsModels.Sum(m => m.SubtotalDiscountedPrice)) * setMealGroup.Num;
+                if (setMealGroup.Status == Temp)
                 {
-                    //套餐价加上加菜/替换的加价
-                    setMealGroup.SubtotalPrice = (setMealGroup.Price.GetValueOrDefault() +
-                                                  setMealGroup.AllGoodsModels.Sum(m => m.SubtotalDiscountedPrice)) * setMealGroup.Num;
+                    tempOriginalPrice += setMealGroup.SubtotalPrice;
+                    tempDiscountedPrice += setMealGroup.SubtotalPrice;
                 }
             }
 
-            localOrder.OriginalPrice = localOrder.SetMealGroups.Sum(m =>
-                m.IsNullSetMealGroup ? m.AllGoodsModels.Sum(g => g.SubtotalOriginalPrice) : m.SubtotalPrice);
-            localOrder.DiscountedPrice = localOrder.SetMealGroups.Sum(m => m.SubtotalPrice);
-            localOrder.WaitingPayMoney = localOrder.DiscountedPrice - localOrder.PayMoney;
+            var remoteOrder = bookTableModel.RemoteOrder;
+            localOrder.OriginalPrice = (remoteOrder?.OriginalPrice ?? 0) + tempOriginalPrice;
+            localOrder.DiscountedPrice = (remoteOrder?.DiscountedPrice ?? 0) + tempDiscountedPrice;
+            localOrder.PayMoney = remoteOrder?.PayMoney;
+            localOrder.WaitingPayMoney = (remoteOrder?.WaitingPayMoney ?? 0) + tempDiscountedPrice;
             localOrder.GoodsInfoIsEmpty = localOrder.SetMealGroups.All(m => m.AllGoodsModels.Count == 0);
         }
 
@@ -693,7 +701,7 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
                 SelectedGoodsGroup.Num = goodsNumberWindow.ReturnValue.Value;
             }
 
-            CalcLocalOrder(SelectedBookTableModel.LocalOrder);
+            CalcLocalOrder(SelectedBookTableModel);
         });
 
         /// <summary>
@@ -719,7 +727,7 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
             }
 
             setMealGroup.OwnerLocalOrder.SelectedGoodsGroup = null;
-            CalcLocalOrder(setMealGroup.OwnerLocalOrder);
+            CalcLocalOrder(SelectedBookTableModel);
         });
 
         /// <summary>
