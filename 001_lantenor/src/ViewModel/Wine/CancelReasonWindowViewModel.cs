@@ -45,7 +45,7 @@ namespace DravaLio.WinPos.ViewModel.Wine
         /// </summary>
         internal void ExecuteSure()
         {
-            if(CancelReason == CancelReasonEnum.Reason0)
+            if(CancelReason == CancelReasonEnum.UnKnown)
             {
                 Application.Current.ShowError("请选择取消订单的原因");
                 return ;

@@ -36,7 +36,7 @@ namespace DravaLio.WinPos.Views.Wine
         private void DataPager_OnPageChanged(object sender, Controls.PageChangedEventArgs e)
         {
             var itype = _viewModel.JdType;
-            if (itype == Model.Enum.JdTypeEnum.ComeIn || itype == Model.Enum.JdTypeEnum.GoOut)
+            if (itype == Model.Enum.JdTypeEnum.SaveWine || itype == Model.Enum.JdTypeEnum.OutWine)
             {
                 _viewModel.QueryStorageRecords();
             }

@@ -54,7 +54,7 @@ namespace DravaLio.WinPos.ViewModel.Wine
                     Working = true;
                     GatewayInputDto gatewayInputDto = new GatewayInputDto
                     {
-                        action = "/v1/drinkStorage/audit",
+                        action = "v1/drinkStorage/audit",
                         privateData = new
                         {
                             id = StorageId,

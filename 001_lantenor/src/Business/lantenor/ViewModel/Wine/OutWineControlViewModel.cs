@@ -300,7 +300,7 @@ namespace DravaLio.WinPos.ViewModel.Wine
                 };
                 if (window.ShowDialog() == true)
                 {
-                    commodityListItem.AuditStatus = 1;
+                    commodityListItem.AuditStatus = 100;
                 }
                 return;
             }

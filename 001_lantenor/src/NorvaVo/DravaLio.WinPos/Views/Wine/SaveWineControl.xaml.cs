@@ -15,7 +15,7 @@ namespace DravaLio.WinPos.Views.Wine
     {
         private SaveWineControlViewModel? _viewModel;
         private readonly DrinkStorageRecordItem _drinkStorageRecordItem;
-        public SaveWineControl(DrinkStorageRecordItem drinkStorageRecordItem)
+        public SaveWineControl(DrinkStorageRecordItem drinkStorageRecordItem = null)
         {
             InitializeComponent();
             _drinkStorageRecordItem = drinkStorageRecordItem;

@@ -254,7 +254,7 @@ namespace DravaLio.WinPos.ViewModel.Wine
                 return new RelayCommand(() =>
                 {
                     var inputCustomerInfoWin = new InputCustomerInfoWindow(this.AllGoodsModels.ToList(),
-                        this.CustomerInfoModel, this.DrinkStorageRecordItem?.Id, this.DrinkStorageRecordItem == null)
+                        this.CustomerInfoModel, this.DrinkStorageRecordItem?.Id, this.DrinkStorageRecordItem != null)
                     {
                         Title = "存取酒",
                         Owner = Window.GetWindow(this.GetView<SaveWineControl>()),
