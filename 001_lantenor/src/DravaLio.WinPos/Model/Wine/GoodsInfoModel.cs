@@ -1,8 +1,11 @@
 using GalaSoft.MvvmLight;
 using System.Collections.ObjectModel;
+using Abp.AutoMapper;
+using DravaLio.Infrastructure.Dto.GatewayResDto;
 
 namespace DravaLio.WinPos.Model.Wine
 {
+    [AutoMapFrom(typeof(MallCommodityGetAllCommodityByStoreIdResDto))]
     public class GoodsInfoModel : ViewModelBase
     {
         public string Name { get; set; }
