@@ -1,6 +1,7 @@
 using DravaLio.Domain.Repositories.Device;
 using DravaLio.Infrastructure.Configuration;
 using DravaLio.Infrastructure.Dto;
+using GatewayResDto = DravaLio.Infrastructure.Dto.GatewayResDto;
 using DravaLio.Infrastructure.Network;
 using DravaLio.Infrastructure.PInvoke;
 using Castle.Core.Logging;

@@ -7,6 +7,7 @@ namespace DravaLio.WinPos.ViewModel.More
 
     using DravaLio.Infrastructure.Configuration;
     using DravaLio.Infrastructure.Dto;
+    using GatewayResDto = DravaLio.Infrastructure.Dto.GatewayResDto;
     using DravaLio.Infrastructure.Func.Extensions;
     using DravaLio.Infrastructure.Network;
     using DravaLio.Infrastructure.Print.Device;
@@ -123,7 +124,7 @@ namespace DravaLio.WinPos.ViewModel.More
                     () =>
                         {
                             var commUtils = IocManager.Instance.Resolve<CommUtils>();
-                            var mainWindow = this.GetView<MainWindow>();
+                            var mainWindow = Window.GetWindow(this.GetView<IndexControl>());
                             if (new ConfirmDialog("要退出软件吗?") { Title = "lantenor", Owner = mainWindow, WindowStartupLocation = WindowStartupLocation.CenterOwner }.ShowDialog() == true)
                             {
                                 Application.Current.ShutDownApp();
