@@ -353,7 +353,7 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
         {
             var localOrder = bookTableModel.LocalOrder;
             var remoteOrder = bookTableModel.RemoteOrder;
-            localOrder.SelectedGoodsGroup = null;
+            var selectedGoodsModel = localOrder.SelectedGoodsGroup?.SelectedGoodsModel;
             foreach (var setMealGroup in localOrder.SetMealGroups.Where(m => !m.IsNullSetMealGroup && m.Status != Temp).ToArray())
             {
                 localOrder.SetMealGroups.Remove(setMealGroup);
@@ -397,7 +397,24 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
                 localOrder.SetMealGroups.Insert(index++, setMealGroup);
             }
 
-            localOrder.OrderRemark = remoteOrder.Remark;
+            //打开的窗口仍作用于选择的菜品:未下单的保留原菜品,已下单的按Id找回
+            var reselectedGoodsModel = localOrder.SetMealGroups.SelectMany(m => m.AllGoodsModels).FirstOrDefault(m => m == selectedGoodsModel ||
+                m.GoodsStatus == Confirm && selectedGoodsModel?.GoodsStatus == Confirm && m.Id == selectedGoodsModel.Id);
+            if (reselectedGoodsModel != null)
+            {
+                reselectedGoodsModel.OwnerSetMealGroup.SelectedGoodsModel = reselectedGoodsModel;
+            }
+            else if (!localOrder.SetMealGroups.Contains(localOrder.SelectedGoodsGroup))
+            {
+                localOrder.SelectedGoodsGroup = null;
+            }
+
+            //有未下单的菜品时保留本地的整单备注
+            if (!HasTemp(localOrder))
+            {
+                localOrder.OrderRemark = remoteOrder.Remark;
+            }
+
             CalcLocalOrder(bookTableModel);
         }
 
@@ -628,6 +645,8 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
         /// </summary>
         public void HandleEvent(IotNewMessageEventData eventData)
         {
+            //1 小程序点单 2 刷新,其它为酒水的推送
+            if (eventData.IotNoticeModel.Type != 1 && eventData.IotNoticeModel.Type != 2) return;
             ReloadSync(SelectedBookTableModel.Id);
         }
 
@@ -675,7 +694,9 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
             ? SelectedGoodsModel.GoodsStatus == Temp
             : SelectedGoodsGroup.Status == Temp;
 
-        private bool HasTempGoods => SelectedBookTableModel.LocalOrder.SetMealGroups.Any(m =>
+        private bool HasTempGoods => HasTemp(SelectedBookTableModel.LocalOrder);
+
+        private static bool HasTemp(LocalOrder localOrder) => localOrder.SetMealGroups.Any(m =>
             m.IsNullSetMealGroup ? m.AllGoodsModels.Any(g => g.GoodsStatus == Temp) : m.Status == Temp);
 
         /// <summary>
@@ -683,7 +704,9 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
         /// </summary>
         public ICommand ChangeCountCommand => new RelayCommand(() =>
         {
-            if (SelectedGoodsModel == null) return;
+            var setMealGroup = SelectedGoodsGroup;
+            var goodsModel = SelectedGoodsModel;
+            if (goodsModel == null) return;
             if (!SelectedGoodsIsTemp)
             {
                 Application.Current.ShowWarning("已下单的菜品不能修改数量");
@@ -692,13 +715,13 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
 
             var goodsNumberWindow = new GoodsNumberWindow(SelectedBookTableModel);
             if (!ShowDialog(goodsNumberWindow) || goodsNumberWindow.ReturnValue == null) return;
-            if (SelectedGoodsGroup.IsNullSetMealGroup)
+            if (setMealGroup.IsNullSetMealGroup)
             {
-                SelectedGoodsModel.GoodsCount = goodsNumberWindow.ReturnValue.Value;
+                goodsModel.GoodsCount = goodsNumberWindow.ReturnValue.Value;
             }
             else
             {
-                SelectedGoodsGroup.Num = goodsNumberWindow.ReturnValue.Value;
+                setMealGroup.Num = goodsNumberWindow.ReturnValue.Value;
             }
 
             CalcLocalOrder(SelectedBookTableModel);
@@ -930,7 +953,8 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
                             MallCommodityId = m.MallCommondity,
                             CommondityNum = m.GoodsCount,
                             SetMealAddNum = m.SetMealReplace ? 0 : m.GoodsCount - m.MirrorMealsItemGoodsCount,
-                            Replace = m.SetMealReplace
+                            Replace = m.SetMealReplace,
+                            m.Remark
                         }).ToArray()
                     }).ToArray()
                 }
