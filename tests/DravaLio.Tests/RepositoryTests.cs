@@ -55,7 +55,7 @@ namespace DravaLio.Tests
             Assert.Equal("FAIL", updated.State);
             Assert.Equal("缺纸", updated.ErrorMsg);
             Assert.True(updated.CreateTime > 3);
-            Assert.Equal(5, repository.SelectMaxSerialNumber(device));
+            Assert.Equal(7, repository.SelectMaxSerialNumber(device));
         }
 
         [Fact]

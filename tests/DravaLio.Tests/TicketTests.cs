@@ -159,6 +159,7 @@ namespace DravaLio.Tests
             Assert.Contains("期望送达时间:12:30", mall);
             Assert.Contains("备注：少辣", mall);
             Assert.Contains("宫保鸡丁", mall);
+            Assert.Contains("数量  小计(元)", mall);
             Assert.Contains(Sp(11) + "   2  36.00", mall);
             Assert.Contains("配送费：5", mall);
             Assert.Contains("共3件 合计:100", mall);

@@ -372,13 +372,13 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
             }
 
             var index = 0;
-            foreach (var item in remoteOrder.Commodities ?? Enumerable.Empty<OrderCommodityItem>())
+            foreach (var item in remoteOrder?.Commodities ?? Enumerable.Empty<OrderCommodityItem>())
             {
                 nullSetMealGroup.AllGoodsModels.Insert(index++, ToGoodsModel(nullSetMealGroup, item));
             }
 
             index = 1;
-            foreach (var setMeal in remoteOrder.SetMeals ?? Enumerable.Empty<OrderSetMealItem>())
+            foreach (var setMeal in remoteOrder?.SetMeals ?? Enumerable.Empty<OrderSetMealItem>())
             {
                 var setMealGroup = new SetMealGroup(localOrder, null)
                 {
@@ -412,7 +412,7 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
             //有未下单的菜品时保留本地的整单备注
             if (!HasTemp(localOrder))
             {
-                localOrder.OrderRemark = remoteOrder.Remark;
+                localOrder.OrderRemark = remoteOrder?.Remark;
             }
 
             CalcLocalOrder(bookTableModel);

@@ -50,7 +50,7 @@ FROM
 WHERE
 	DeviceId =@DeviceId
 ORDER BY
-	CreateTime DESC 
+	rowid DESC 
 	LIMIT 1;", new
                            {
                                DeviceId = deviceId

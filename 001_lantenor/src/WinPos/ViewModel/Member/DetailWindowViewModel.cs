@@ -152,7 +152,9 @@ namespace DravaLio.WinPos.ViewModel.Member
                                 this.RechargeRecords.Add(memberInfo);
                             }
 
-                            this.SetPageCount(100);
+                            //回复只有本页的记录:本页满时还有下一页
+                            this.SetPageCount(((this.DataPagerModel.PageIndex - 1) * this.DataPagerModel.PageSize) + gatewayRes.data.Length
+                                              + (gatewayRes.data.Length < this.DataPagerModel.PageSize ? 0 : 1));
                         });
             }
             catch (Exception ex)

@@ -64,13 +64,14 @@ namespace DravaLio.WinPos.Views.OrderSheet
         {
             if (NotesPayRadioButton.IsChecked != true) return;
 
-            if (string.IsNullOrEmpty(InputMoneyTextBox.Text))
+            //只输入了"-"或"."等还不是金额时,同未输入
+            if (string.IsNullOrEmpty(InputMoneyTextBox.Text) || !decimal.TryParse(InputMoneyTextBox.Text, out var inputMoney))
             {
                _viewModel.BookTableModel.LocalOrder.GiveMoney = decimal.Zero;
                return;
             }
 
-            if (decimal.Parse(InputMoneyTextBox.Text) > _viewModel.MaxPayMoney)
+            if (inputMoney > _viewModel.MaxPayMoney)
             {
                 _viewModel.InputMoney = _viewModel.MaxPayMoney.ToString(CultureInfo.InvariantCulture);
                 _viewModel.SetMoneyTextBoxFocus();

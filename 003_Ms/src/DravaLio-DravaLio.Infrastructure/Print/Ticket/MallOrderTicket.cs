@@ -55,7 +55,7 @@ namespace DravaLio.Infrastructure.Print.Ticket
                 bytesCmdTemp.Add((paperWidth == 80 ? "------------------------------------------------" : "-------------------------------").Utf8ToGb2312());
                 bytesCmdTemp.Add(EscPosCmd.NewLines(1));
                 bytesCmdTemp.Add(EscPosCmd.AlignLeft);
-                bytesCmdTemp.Add(("商品".PadRight(11) + "数量".PadLeft(4) + "原价(元)".PadLeft(7)).Utf8ToGb2312());
+                bytesCmdTemp.Add(("商品".PadRight(11) + "数量".PadLeft(4) + "小计(元)".PadLeft(7)).Utf8ToGb2312());
 
                 foreach (ReceiptCommodityTypesItem storeOrderInfoCommodityTypesItem in printMallOrderDto.ReceiptCommodityTypes)
                 {

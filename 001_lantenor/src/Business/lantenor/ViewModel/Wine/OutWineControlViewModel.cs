@@ -15,6 +15,7 @@ namespace DravaLio.WinPos.ViewModel.Wine
     using Model.Wine;
     using Func;
     using Func.Extensions;
+    using Infrastructure.Func.Extensions;
     using System.Collections.ObjectModel;
     using Abp.Dependency;
     using Views.Wine;
@@ -167,7 +168,7 @@ namespace DravaLio.WinPos.ViewModel.Wine
                 Application.Current.ShowWarning("开封过的酒必须全部取完额！");
                 return;
             }
-            var commodityListItem = this.Goods.FirstOrDefault(m => m.Id == SelectedGoodsModel.Id);
+            var commodityListItem = _cachingGoods.FirstOrDefault(m => m.Id == SelectedGoodsModel.Id);
             if (commodityListItem != null && SelectedGoodsModel.Quantity + 1 <= commodityListItem.Count)
             {
                 this.SelectedGoodsModel.Quantity += 1;
@@ -263,7 +264,7 @@ namespace DravaLio.WinPos.ViewModel.Wine
                 Application.Current.ShowWarning("开封过的酒必须全部取完额！");
                 return;
             }
-            var commodityListItem = this.Goods.FirstOrDefault(m => m.Id == SelectedGoodsModel.Id);
+            var commodityListItem = _cachingGoods.FirstOrDefault(m => m.Id == SelectedGoodsModel.Id);
             var window = new InputNumberWindow(SelectedGoodsModel.Quantity, commodityListItem.Count)
             {
                 Owner = Window.GetWindow(GetView<OutWineControl>()),
@@ -278,11 +279,12 @@ namespace DravaLio.WinPos.ViewModel.Wine
 
         internal void QueryGoods()
         {
-            GoodsPageCount = (int)Math.Ceiling(_cachingGoods.Count / (double)PageSize);
+            var query = _cachingGoods.Where(m => string.IsNullOrEmpty(PinYin) || m.CommodityName.ContainsIgnoreCase(PinYin)).ToArray();
+            GoodsPageCount = (int)Math.Ceiling(query.Length / (double)PageSize);
             App.Dispatcher.Invoke(() =>
             {
                 this.Goods.Clear();
-                foreach (var commodityListItem in _cachingGoods.Skip(GoodsPageIndex * PageSize).Take(PageSize))
+                foreach (var commodityListItem in query.Skip(GoodsPageIndex * PageSize).Take(PageSize))
                 {
                     this.Goods.Add(commodityListItem);
                 }

@@ -208,7 +208,8 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
                                 mallOrderSn = SelectedBookTableModel.RemoteOrder.Id,
                                 refundMoney = Number * refundGoods.UnitDiscountedPrice,
                                 openId = "wm2020",
-                                isBackStore = SelectedBackToType == "商品回库" ? "1" : "0"
+                                isBackStore = SelectedBackToType == "商品回库" ? "1" : "0",
+                                refundMethod = SelectedRefundMethod
                             },
                             mallRefundOrderDetails = new List<object>
                             {

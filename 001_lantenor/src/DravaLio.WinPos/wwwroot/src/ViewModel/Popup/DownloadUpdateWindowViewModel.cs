@@ -138,6 +138,13 @@ namespace DravaLio.WinPos.ViewModel.Popup
                 return;
             }
 
+            if (e.Error != null)
+            {
+                Application.Current.ShowError("下载更新包出现异常," + e.Error.Message);
+                Logger.Error("下载更新包出现异常", e.Error);
+                return;
+            }
+
             var tempUpdatePackagePath = $"Update\\TempUpdatePackage{Path.GetExtension(DownUrl)}";
             var updatePackagePath = $"Update\\UpdatePackage{Path.GetExtension(DownUrl)}";
 

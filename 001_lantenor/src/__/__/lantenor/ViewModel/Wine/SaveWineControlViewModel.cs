@@ -368,8 +368,7 @@ namespace DravaLio.WinPos.ViewModel.Wine
                                 privateData = new
                                 {
                                     isCommodityOnline = true,
-                                    commodityTypeId = SelectedGoodsCategory?.Id,
-                                    name = PinYin
+                                    commodityTypeId = SelectedGoodsCategory?.Id
                                 }
                             };
                         var gatewayRes =
