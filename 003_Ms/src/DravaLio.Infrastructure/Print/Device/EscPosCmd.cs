@@ -23,10 +23,10 @@ namespace DravaLio.Infrastructure.Print.Device
         public static byte[] AlignCenter = new byte[] { EscPosCmd.ESC, 0x61, 0x01 };
         public static byte[] FontBlod = new byte[] { EscPosCmd.ESC, 0x45, 0x00 };
         public static byte[] FontUnBlod = new byte[] { EscPosCmd.ESC, 0x45, 0x1 };
-        public static byte[] AlignRight = new byte[] { 0x1b, 0x61, 0x02 };
-        public static byte[] CutPaper = new byte[] { 0x1D, 0x56, 0x42, 0x00 };
-        public static byte[] DoubleHeightWidth = new byte[] { 0x1b, 0x21, 0x30 };
-        public static byte[] UnDoubleHeightWidth = new byte[] { 0x1b, 0x21, 0x00, 0x1b, 0x21, 0x00 };
+        public static byte[] AlignRight = new byte[] { EscPosCmd.ESC, 0x61, 0x02 };
+        public static byte[] CutPaper = new byte[] { EscPosCmd.GS, 0x56, 0x42, 0x00 };
+        public static byte[] DoubleHeightWidth = new byte[] { EscPosCmd.ESC, 0x21, 0x30 };
+        public static byte[] UnDoubleHeightWidth = new byte[] { EscPosCmd.ESC, 0x21, 0x00, EscPosCmd.ESC, 0x21, 0x00 };
         #endregion
         #region 内容处理
         public static byte[] NewLines(int lineNumber) 

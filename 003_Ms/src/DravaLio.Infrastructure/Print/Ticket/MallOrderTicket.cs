@@ -27,9 +27,9 @@ namespace DravaLio.Infrastructure.Print.Ticket
                         (paperWidth==80?"------------------------------------------------":"-------------------------------").Utf8ToGb2312(),
                         EscPosCmd.NewLines(1),
                         EscPosCmd.AlignCenter,
-                        new byte[] { 29, 33, 3},
+                        new byte[] { EscPosCmd.GS, 33, 3},
                         ("-" + serialNumber + "号-").Utf8ToGb2312(),
-                        new byte[] { 29, 33, 0 }};
+                        new byte[] { EscPosCmd.GS, 33, 0 }};
                 bytesCmdTemp.Add(EscPosCmd.NewLines(1));
                 var estimateArriveTime = printMallOrderDto.OrderDeliveryInfo.EstimateArriveTime;
                 bytesCmdTemp.Add(("期望送达时间:" + estimateArriveTime).Utf8ToGb2312());
