@@ -29,10 +29,10 @@ namespace DravaLio.Infrastructure.Func
                     stream.Read(buffer, 0, buffer.Length);
 
                     //初始化到存储相关结构
-                    var file2 = new SerializeFileInfo(file, buffer);
+                    var fileInfo = new SerializeFileInfo(file, buffer);
 
                     //将文件存储到arraylist序列列表中
-                    arrays.Add(file2);
+                    arrays.Add(fileInfo);
                 }
             }
 

@@ -125,9 +125,9 @@ namespace DravaLio.Infrastructure.Print.Ticket
                         {
                             foreach (var setmealCommodity in setMeal.SetMealCommodities)
                             {
-                                var isAdd = setmealCommodity.SetMealAddNum ?? 0;
+                                var addNum = setmealCommodity.SetMealAddNum ?? 0;
                                 var price = $"[{setmealCommodity.SetMealAddPrice}]";
-                                if (isAdd > 0)
+                                if (addNum > 0)
                                 {
                                     cmdAry.Add(EscPosCmd.NewLines(1));
                                     cmdAry.Add((("  [加]" + setmealCommodity.CommodityName).FillRight(nameLength, ' ') + setmealCommodity.GoodsCount.ToString().FillRight(numLength, ' ') + price.FillLeft(subTotalLength, ' '))

@@ -47,18 +47,18 @@ namespace DravaLio.Infrastructure.Print.Ticket
                     cmdContent.Add(EscPosCmd.NewLines(1));
                     //打印类别头
                     cmdContent.Add(EscPosCmd.AlignLeft); 
-                    int num1 = paperWidth == 80 ? (int)Math.Floor(6 * 4 * 1.5) : (int)Math.Floor(6 * 2 * 2.0);
-                    int num2 = paperWidth == 80 ? (int)Math.Floor(6 * 2 * 1.0) : (int)Math.Floor(4 * 4 * 0.5);
-                    cmdContent.Add((("品名".FillRight(num1) + "数量".FillRight(num2))).Utf8ToGb2312());
-                    foreach (var item2 in item.ReceiptCommodities)
+                    int nameLength = paperWidth == 80 ? (int)Math.Floor(6 * 4 * 1.5) : (int)Math.Floor(6 * 2 * 2.0);
+                    int numLength = paperWidth == 80 ? (int)Math.Floor(6 * 2 * 1.0) : (int)Math.Floor(4 * 4 * 0.5);
+                    cmdContent.Add((("品名".FillRight(nameLength) + "数量".FillRight(numLength))).Utf8ToGb2312());
+                    foreach (var commodity in item.ReceiptCommodities)
                     {
                         cmdContent.Add(EscPosCmd.NewLines(1));
                         cmdContent.Add(EscPosCmd.DoubleHeightWidth);
-                        cmdContent.Add(item2.Name.Utf8ToGb2312());
+                        cmdContent.Add(commodity.Name.Utf8ToGb2312());
                         cmdContent.Add(EscPosCmd.UnDoubleHeightWidth);
                         cmdContent.Add(EscPosCmd.NewLines(1));
-                        string num5 = $"{item2.GoodsCount-item2.RefundCount}{item2.UnitMeasurement}";
-                        cmdContent.Add(((string.Empty).FillRight(num1) + num5.FillRight(num2)).Utf8ToGb2312()); 
+                        string count = $"{commodity.GoodsCount-commodity.RefundCount}{commodity.UnitMeasurement}";
+                        cmdContent.Add(((string.Empty).FillRight(nameLength) + count.FillRight(numLength)).Utf8ToGb2312()); 
                     }
 
                     cmdContent.Add(EscPosCmd.NewLines(1));
