@@ -53,11 +53,9 @@ namespace DravaLio.Infrastructure.Network
             request.AddParameter("application/json", json, ParameterType.RequestBody);
 
             _logger.Info($"HTTP->{requestId}接口:{baseUrl} 发送:{data}");
-            var restResponse1 = client.Execute(request);
+            var restResponse = client.Execute(request);
  
-            var response = HandleResponse<T>(requestId, baseUrl, restResponse1);
-
-            return response;
+            return HandleResponse<T>(requestId, baseUrl, restResponse);
         }
 
         public GatewayOutputDto<T> JsonInvoke<T>(string baseUrl, dynamic data)
@@ -75,11 +73,9 @@ namespace DravaLio.Infrastructure.Network
             request.AddParameter("application/json", json, ParameterType.RequestBody);
 
             _logger.Info($"HTTP->{requestId}接口:{baseUrl} 发送:{data}");
-            var restResponse1 = client.Execute(request);
+            var restResponse = client.Execute(request);
  
-            var response = HandleResponse<T>(requestId, baseUrl, restResponse1);
-
-            return response;
+            return HandleResponse<T>(requestId, baseUrl, restResponse);
         }
 
         public GatewayOutputDto<T> UrlencodedInvoke<T>(GatewayInputDto input)
@@ -103,11 +99,9 @@ namespace DravaLio.Infrastructure.Network
             }
 
             _logger.Info($"HTTP->{requestId}接口:{baseUrl} 发送:{data.ToUrl()}");
-            var restResponse1 = client.Execute(request);
+            var restResponse = client.Execute(request);
  
-            var response = HandleResponse<T>(requestId, baseUrl, restResponse1);
-
-            return response;
+            return HandleResponse<T>(requestId, baseUrl, restResponse);
         }
 
         private GatewayOutputDto<T> HandleResponse<T>(long requestId, string baseUrl, IRestResponse restResponse)
@@ -133,8 +127,7 @@ namespace DravaLio.Infrastructure.Network
                 {
                     string responseJson = restResponse.Content;
                     _logger.Info($"HTTP-<{requestId}接口:{baseUrl} 回复:{responseJson}");
-                    var dataModel = responseJson.ToJson<GatewayOutputDto<T>>();
-                    return dataModel;
+                    return responseJson.ToJson<GatewayOutputDto<T>>();
                 }
                 case HttpStatusCode.Unauthorized:
                 {

@@ -59,9 +59,7 @@ namespace DravaLio.Infrastructure.Print.Ticket
 
             result = Uri.EscapeDataString(result);
 
-            var sendDataResult = Encoding.UTF8.GetBytes(result);
-
-            return sendDataResult;
+            return Encoding.UTF8.GetBytes(result);
         }
     }
 }

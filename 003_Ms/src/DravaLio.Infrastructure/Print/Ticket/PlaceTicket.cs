@@ -142,8 +142,7 @@ namespace DravaLio.Infrastructure.Print.Ticket
                     }
 
                     BuildBottom(buffer, paperLine);
-                    var out1 = EscPosCmd.ComposeCommandSequence(buffer);
-                    bufferList.AddRange(out1);
+                    bufferList.AddRange(EscPosCmd.ComposeCommandSequence(buffer));
                 }
             }
             else
@@ -213,8 +212,7 @@ namespace DravaLio.Infrastructure.Print.Ticket
                 }
 
                 BuildBottom(buffer, paperLine);
-                var out1 = EscPosCmd.ComposeCommandSequence(buffer);
-                bufferList.AddRange(out1);
+                bufferList.AddRange(EscPosCmd.ComposeCommandSequence(buffer));
             }
 
             return bufferList.ToArray();

@@ -239,8 +239,7 @@ namespace DravaLio.Infrastructure.Print.Ticket
                 buffer.Add(EscPosCmd.NewLines(paperLine));
                 buffer.Add(EscPosCmd.CutPaper);
 
-                var out1 = EscPosCmd.ComposeCommandSequence(buffer);
-                bufferList.AddRange(out1);
+                bufferList.AddRange(EscPosCmd.ComposeCommandSequence(buffer));
             }
 
             return bufferList.ToArray();
