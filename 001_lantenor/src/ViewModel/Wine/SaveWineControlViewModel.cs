@@ -61,7 +61,7 @@ namespace DravaLio.WinPos.ViewModel.Wine
             _httpUtils = httpUtils;
             _mapper = mapper;
 
-            this.PropertyChanged += SelectWineUserControlViewModel_PropertyChanged;
+            this.PropertyChanged += SaveWineControlViewModel_PropertyChanged;
             this.AllGoodsModels.CollectionChanged += AllGoodsInfos_CollectionChanged;
         }
 
@@ -459,7 +459,7 @@ namespace DravaLio.WinPos.ViewModel.Wine
             TableNum = DrinkStorageRecordItem.TableNum;
         }
 
-        private void SelectWineUserControlViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void SaveWineControlViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             switch (e.PropertyName)
             {

@@ -20,17 +20,17 @@ namespace DravaLio.WinPos.Views.OrderSheet
         {
             InitializeComponent();
             _selectedBookTableModel = selectedBookTableModel;
-            KeyUp += RefundGoodsWindow_KeyUp;
-            Loaded += OpenTableWindow_Loaded;
+            KeyUp += GiveAwayGoodsWindow_KeyUp;
+            Loaded += GiveAwayGoodsWindow_Loaded;
         }
 
-        private void RefundGoodsWindow_KeyUp(object sender, KeyEventArgs e)
+        private void GiveAwayGoodsWindow_KeyUp(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Return)
                 _viewModel.ExecuteSure();
         }
 
-        private void OpenTableWindow_Loaded(object sender, RoutedEventArgs e)
+        private void GiveAwayGoodsWindow_Loaded(object sender, RoutedEventArgs e)
         {
             _viewModel = DataContext as GiveAwayGoodsWindowViewModel;
             _viewModel.SetView(this);

@@ -28,7 +28,7 @@ namespace DravaLio.WinPos.Views.Print
             _viewModel.AfterViewLoadedInit();
         }
 
-        private void SelectedGoodsDataGrid_OnManipulationBoundaryFeedback(object sender, ManipulationBoundaryFeedbackEventArgs e)
+        private void PrintJobDataGrid_OnManipulationBoundaryFeedback(object sender, ManipulationBoundaryFeedbackEventArgs e)
         {
             e.Handled = true;
         }

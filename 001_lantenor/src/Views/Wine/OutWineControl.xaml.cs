@@ -24,10 +24,10 @@ namespace DravaLio.WinPos.Views.Wine
             InitializeComponent();
             _queryByNumberItem = queryByNumberItem;
             _cardNumFromPreviousPage = cardNumFromPreviousPage;
-            Loaded += SaveWineControl_Loaded;
+            Loaded += OutWineControl_Loaded;
         }
 
-        private void SaveWineControl_Loaded(object sender, System.Windows.RoutedEventArgs e)
+        private void OutWineControl_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {
             _viewModel = DataContext as OutWineControlViewModel;
             _viewModel.SetView(this);

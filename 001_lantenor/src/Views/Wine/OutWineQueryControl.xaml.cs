@@ -19,7 +19,7 @@ namespace DravaLio.WinPos.Views.Wine
         {
             InitializeComponent();
             _cardNum = cardNum;
-            Loaded += SaveWineControl_Loaded;
+            Loaded += OutWineQueryControl_Loaded;
             KeyUp += OutWineQueryControl_KeyUp;
         }
 
@@ -29,7 +29,7 @@ namespace DravaLio.WinPos.Views.Wine
                 _viewModel.QueryByNumber();
         }
 
-        private void SaveWineControl_Loaded(object sender, System.Windows.RoutedEventArgs e)
+        private void OutWineQueryControl_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {
             _viewModel = DataContext as OutWineQueryControlViewModel;
             _viewModel.SetView(this);
