@@ -105,7 +105,7 @@ namespace DravaLio.WinPos.ViewModel.Member
             task.ContinueWith(
                 (taskRet) =>
                 {
-                    this.PropertyChanged += this.RechargeWindowViewModel_PropertyChanged;
+                    this.PropertyChanged += this.DetailWindowViewModel_PropertyChanged;
                     this.DataPagerModel.PropertyChanged += this.DataPagerModel_PropertyChanged;
                 });
             task.Start();
@@ -125,7 +125,7 @@ namespace DravaLio.WinPos.ViewModel.Member
                     }
                 };
 
-                var pvLogInput = new
+                var inputData = new
                 {
                     this.DataPagerModel.PageIndex,
                     this.DataPagerModel.PageSize,
@@ -135,7 +135,7 @@ namespace DravaLio.WinPos.ViewModel.Member
 
                 var gatewayRes = this._httpUtils.JsonInvoke<GatewayResDto.Member.RechargeRecordItemResDto[]>(
                     input,
-                    pvLogInput);
+                    inputData);
 
                 if (!gatewayRes.IsOk())
                 {
@@ -147,9 +147,9 @@ namespace DravaLio.WinPos.ViewModel.Member
                     () =>
                         {
                             this.RechargeRecords.Clear();
-                            foreach (var memberInfo in gatewayRes.data)
+                            foreach (var rechargeRecord in gatewayRes.data)
                             {
-                                this.RechargeRecords.Add(memberInfo);
+                                this.RechargeRecords.Add(rechargeRecord);
                             }
 
                             //回复只有本页的记录:本页满时还有下一页
@@ -270,7 +270,7 @@ namespace DravaLio.WinPos.ViewModel.Member
                 }
             }
 
-            private void RechargeWindowViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+            private void DetailWindowViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
             {
                 switch (e.PropertyName)
                 {
