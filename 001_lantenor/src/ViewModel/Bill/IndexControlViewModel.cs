@@ -142,9 +142,9 @@ namespace DravaLio.WinPos.ViewModel.Bill
 
                         if (gatewayRes.data.Data.Rows != null)
                         {
-                            foreach (var jdGoodRowItem in gatewayRes.data.Data.Rows)
+                            foreach (var billRowItem in gatewayRes.data.Data.Rows)
                             {
-                                MallPayOrderBillRowItems.Add(jdGoodRowItem);
+                                MallPayOrderBillRowItems.Add(billRowItem);
                             }
                         }
 

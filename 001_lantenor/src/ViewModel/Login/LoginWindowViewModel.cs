@@ -111,7 +111,7 @@ namespace DravaLio.WinPos.ViewModel.Login
             {
                 var view = GetView<LoginWindow>();
                 Application.Current.ShowWarning("请输入用户名.");
-                ((TextBox) view.UidTextBox).FocusEnd();
+                view.UidTextBox.FocusEnd();
                 return;
             }
 
@@ -128,13 +128,13 @@ namespace DravaLio.WinPos.ViewModel.Login
                 try
                 {
                     Working = true;
-                    var client_id = "DEV_CLIENT_SECRET";
-                    var client_secret = "DEV_CLIENT_ID";
+                    var clientSecret = "DEV_CLIENT_SECRET";
+                    var clientId = "DEV_CLIENT_ID";
                     var GatewayHost = _appConfigManager.Read("GatewayHost");
                     if (GatewayHost.EndsWith(".com/") || GatewayHost.EndsWith(".com"))
                     {
-                        client_id = "PROD_CLIENT_SECRET";
-                        client_secret = "PROD_CLIENT_ID";
+                        clientSecret = "PROD_CLIENT_SECRET";
+                        clientId = "PROD_CLIENT_ID";
                     }
 
 
@@ -143,8 +143,8 @@ namespace DravaLio.WinPos.ViewModel.Login
                         action = "oauth/token",
                         privateData = new SortedDictionary<string, string>
                         {
-                            {"client_id", client_secret},
-                            {"client_secret", DesUtils.Encode(client_id, "GATEWKEY")},
+                            {"client_id", clientId},
+                            {"client_secret", DesUtils.Encode(clientSecret, "GATEWKEY")},
                             {"grant_type", "password"},
                             {"username", Uid},
                             {"password", DesUtils.Encode(Pwd, "GATEWKEY")}

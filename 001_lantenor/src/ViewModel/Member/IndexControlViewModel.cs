@@ -265,13 +265,13 @@ namespace DravaLio.WinPos.ViewModel.Member
             {
                 SelectedMember = memberItem;
 
-                var rechargeWindow = new DetailWindow(SelectedMember)
+                var detailWindow = new DetailWindow(SelectedMember)
                 {
                     Title = "会员详情",
                     Owner = Window.GetWindow(GetView<IndexControl>()),
                     WindowStartupLocation = WindowStartupLocation.CenterOwner,
                 };
-                if (rechargeWindow.ShowDialog() == true)
+                if (detailWindow.ShowDialog() == true)
                 {
                     System.Threading.Tasks.Task.Factory.StartNew(() => QueryMemberListSync());
                 }

@@ -147,14 +147,14 @@ namespace DravaLio.WinPos.ViewModel.More
                                 try
                                 {
                                     this.Working = true;
-                                    var _model = this.Model == 1 ? 2 : 1;
+                                    var newModel = this.Model == 1 ? 2 : 1;
 
                                     var input = new GatewayInputDto(ServicesEnum.Default)
                                     {
                                         action = "v1/store/changeModel",
                                         privateData = new
                                         {
-                                            model = _model
+                                            model = newModel
                                         }
                                     };
                                     var output = this._httpUtils.JsonInvoke<dynamic>(input);
@@ -165,7 +165,7 @@ namespace DravaLio.WinPos.ViewModel.More
                                     }
                                     else
                                     {
-                                        this.Model = _model;
+                                        this.Model = newModel;
                                     }
                                 }
                                 catch (Exception ex)

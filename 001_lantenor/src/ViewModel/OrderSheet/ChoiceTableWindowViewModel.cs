@@ -114,11 +114,11 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
                         new Run(bookTableModel.TableNum ?? "") { Foreground = brush },
                         new Run("号桌将会空出来。")
                     };
-                    ConfirmDialog brushesExampleWindow = new ConfirmDialog(messages, remarkMessages)
+                    ConfirmDialog confirmDialog = new ConfirmDialog(messages, remarkMessages)
                     {
                         WindowStartupLocation = WindowStartupLocation.CenterScreen
                     };
-                    bool? dialogResult = brushesExampleWindow.ShowDialog();
+                    bool? dialogResult = confirmDialog.ShowDialog();
 
                     if (dialogResult != true)
                     {

@@ -65,13 +65,13 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
         internal void ExecuteSure()
         {
             var selectedGroup = DeepClonedSetMeal.SelectedGroup;
-            var num1 = selectedGroup.RequiredNum;
-            var num2 = selectedGroup.Meals.Count(m => m.IsChecked == true);
-            var num3 = selectedGroup.Meals.SelectMany(m => m.ReplaceMeals).Count(m => m.IsChecked == true);
-            var num4 = num2 + num3;
-            if (num4 < num1)
+            var requiredNum = selectedGroup.RequiredNum;
+            var mealsCheckedCount = selectedGroup.Meals.Count(m => m.IsChecked == true);
+            var replaceMealsCheckedCount = selectedGroup.Meals.SelectMany(m => m.ReplaceMeals).Count(m => m.IsChecked == true);
+            var checkedNum = mealsCheckedCount + replaceMealsCheckedCount;
+            if (checkedNum < requiredNum)
             {
-                Application.Current.ShowWarning($"分组{selectedGroup.Name}下必点{selectedGroup.RequiredNum}个菜品,当前已点{num4}");
+                Application.Current.ShowWarning($"分组{selectedGroup.Name}下必点{selectedGroup.RequiredNum}个菜品,当前已点{checkedNum}");
                 DeepClonedSetMeal.SelectedGroup = selectedGroup;
                 return;
             }
@@ -144,22 +144,22 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
         private void CalculationGroupTotalPrice()
         {
             decimal price = DeepClonedSetMeal.Price.GetValueOrDefault();
-            var selectedGroup1 = DeepClonedSetMeal.SelectedGroup;
-            var source = selectedGroup1.Meals.Where(m => m.IsChecked == true);
-            foreach (var mealsItem in source)
+            var selectedGroup = DeepClonedSetMeal.SelectedGroup;
+            var checkedMeals = selectedGroup.Meals.Where(m => m.IsChecked == true);
+            foreach (var mealsItem in checkedMeals)
             {
-                var num = mealsItem.CurrentNum - mealsItem.Num;
-                if (num > 0)
-                    price += (mealsItem.AddedPrice * num);
+                var addNum = mealsItem.CurrentNum - mealsItem.Num;
+                if (addNum > 0)
+                    price += (mealsItem.AddedPrice * addNum);
             }
 
-            var source2 = selectedGroup1.Meals.SelectMany(m => m.ReplaceMeals).Where(m => m.IsChecked == true);
-            foreach (var replaceMealsItem in source2)
+            var checkedReplaceMeals = selectedGroup.Meals.SelectMany(m => m.ReplaceMeals).Where(m => m.IsChecked == true);
+            foreach (var replaceMealsItem in checkedReplaceMeals)
             {
                 price += replaceMealsItem.AddedPrice;
             }
 
-            selectedGroup1.TotalPrice = price;
+            selectedGroup.TotalPrice = price;
         }
     }
 }

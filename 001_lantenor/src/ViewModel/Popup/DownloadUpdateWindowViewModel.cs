@@ -119,11 +119,11 @@ namespace DravaLio.WinPos.ViewModel.Popup
         /// <returns></returns>
         private static string GetFileHash(string path)
         {
-            using (SHA1 sha256 = SHA1.Create())
+            using (SHA1 sha1 = SHA1.Create())
             {
                 using (FileStream fileStream = new FileStream(path, FileMode.Open))
                 {
-                    var fileContent = sha256.ComputeHash(fileStream);
+                    var fileContent = sha1.ComputeHash(fileStream);
                     return BitConverter.ToString(fileContent).Replace("-", "");
                 }
             }

@@ -154,8 +154,8 @@ namespace DravaLio.WinPos.ViewModel.Print
                         return;
                     }
                     IPrinter printer = PrinterFactory.Create(SelectedDevice);
-                    ITestTicket taskTicketPrintData = new TestTicket();
-                    byte[] bytes = taskTicketPrintData.GenerateCmd(SelectedDevice);
+                    ITestTicket testTicket = new TestTicket();
+                    byte[] bytes = testTicket.GenerateCmd(SelectedDevice);
                     printer.TryAddJob(null, bytes);
                 });
             }

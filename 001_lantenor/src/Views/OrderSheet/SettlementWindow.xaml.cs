@@ -91,7 +91,7 @@ namespace DravaLio.WinPos.Views.OrderSheet
 
         private void PaySuccessStoryboard_OnCurrentTimeInvalidated(object sender, EventArgs e)
         {
-            var sclaeTransform = Pen.RenderTransform;
+            var translateTransform = Pen.RenderTransform;
 
             if (_paySuccessLinePrevX1.HasValue && _paySuccessLinePrevY1.HasValue)
             {
@@ -100,16 +100,16 @@ namespace DravaLio.WinPos.Views.OrderSheet
                     Stroke = new SolidColorBrush(Colors.White),
                     StrokeThickness = 2,
                     X1 = _paySuccessLinePrevX1.Value, 
-                    X2 = sclaeTransform.Value.OffsetX, 
+                    X2 = translateTransform.Value.OffsetX, 
                     Y1 = _paySuccessLinePrevY1.Value, 
-                    Y2 = sclaeTransform.Value.OffsetY
+                    Y2 = translateTransform.Value.OffsetY
                 };
 
                 Canvas.Children.Add(l);
             }
             
-            _paySuccessLinePrevX1 = sclaeTransform.Value.OffsetX;
-            _paySuccessLinePrevY1 = sclaeTransform.Value.OffsetY;
+            _paySuccessLinePrevX1 = translateTransform.Value.OffsetX;
+            _paySuccessLinePrevY1 = translateTransform.Value.OffsetY;
         }
     }
 }

@@ -50,21 +50,21 @@ namespace DravaLio.WinPos.Views.Wine
         /// </summary>
         private void SubKeyBoardEvents()
         {
-            var jFormService = IocManager.Instance.Resolve<CommUtils>();
+            var commUtils = IocManager.Instance.Resolve<CommUtils>();
 
-            if (jFormService.AutoPopKeyboard)
+            if (commUtils.AutoPopKeyboard)
             {
                 PinYinTextBox.LostFocus += (c, e) =>
                 {
-                    jFormService.HideKeyboard();
+                    commUtils.HideKeyboard();
                 }; //输入框失去焦点隐藏键盘
                 PinYinTextBox.PreviewMouseLeftButtonDown += (sender, e) =>
                 {
-                    jFormService.ShowKeyboard(sender as FrameworkElement, "CenterBottom"); //输入框点击显示键盘
+                    commUtils.ShowKeyboard(sender as FrameworkElement, "CenterBottom"); //输入框点击显示键盘
                 };
                 PinYinTextBox.GotFocus += (sender, e) =>
                 {
-                    jFormService.ShowKeyboard(sender as FrameworkElement, "CenterBottom"); //输入框获取焦点显示键盘
+                    commUtils.ShowKeyboard(sender as FrameworkElement, "CenterBottom"); //输入框获取焦点显示键盘
                 };
             }
         }

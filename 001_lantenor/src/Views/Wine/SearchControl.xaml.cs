@@ -45,21 +45,21 @@ namespace DravaLio.WinPos.Views.Wine
         /// </summary>
         private void SubKeyBoardEvents()
         {
-            var jFormService = IocManager.Instance.Resolve<CommUtils>();
+            var commUtils = IocManager.Instance.Resolve<CommUtils>();
 
-            if (jFormService.AutoPopKeyboard)
+            if (commUtils.AutoPopKeyboard)
             {
                 TelTextBox.LostFocus += (c, e) =>
                 {
-                    jFormService.HideKeyboard();
+                    commUtils.HideKeyboard();
                 }; //输入框失去焦点隐藏键盘
                 TelTextBox.PreviewMouseLeftButtonDown += (sender, e) =>
                 {
-                    jFormService.ShowKeyboard(sender as FrameworkElement, "LeftTop", (sender as FrameworkElement).ActualWidth, (sender as FrameworkElement).ActualHeight); //输入框点击显示键盘
+                    commUtils.ShowKeyboard(sender as FrameworkElement, "LeftTop", (sender as FrameworkElement).ActualWidth, (sender as FrameworkElement).ActualHeight); //输入框点击显示键盘
                 };
                 TelTextBox.GotFocus += (sender, e) =>
                 {
-                    jFormService.ShowKeyboard(sender as FrameworkElement, "LeftTop", (sender as FrameworkElement).ActualWidth, (sender as FrameworkElement).ActualHeight); //输入框获取焦点显示键盘
+                    commUtils.ShowKeyboard(sender as FrameworkElement, "LeftTop", (sender as FrameworkElement).ActualWidth, (sender as FrameworkElement).ActualHeight); //输入框获取焦点显示键盘
                 };
             }
         }
