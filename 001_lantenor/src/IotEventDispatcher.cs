@@ -42,7 +42,7 @@ namespace DravaLio.WinPos
         if (indexControl == null)
           return;
         var vm = indexControl.DataContext as ViewModel.OrderSheet.IndexControlViewModel;
-        var t = Task.Factory.StartNew(() =>
+        Task.Factory.StartNew(() =>
         {
           vm?.HandleEvent(eventData);
         });

@@ -355,8 +355,7 @@ namespace DravaLio.WinPos.ViewModel.OrderSheet
                     var second = 185f;
                     while (!_cancellationTokenSource.IsCancellationRequested && second > 0)
                     {
-                        var countdownText = $"{(second - 1)}秒";
-                        QueryCountDownMsg = countdownText;
+                        QueryCountDownMsg = $"{(second - 1)}秒";
                         var queryPayMsgRet =
                             _httpUtils.JsonInvoke<MallPayOrderQueryPayResDto>(input);
                         //当剩余时间未减为0,线程已中断,则终止

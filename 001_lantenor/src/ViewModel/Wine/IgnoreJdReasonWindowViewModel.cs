@@ -28,8 +28,7 @@ namespace DravaLio.WinPos.ViewModel.Wine
 
         internal void ExecuteSure()
         {
-            IgnoreJdReasonWindow control = this.GetView<IgnoreJdReasonWindow>();
-            control.ReturnValue = SelectedReason;
+            this.GetView<IgnoreJdReasonWindow>().ReturnValue = SelectedReason;
             this.SetDialogResult(true);
         }
 

@@ -265,8 +265,7 @@ namespace DravaLio.WinPos.ViewModel.Wine
         {
             var window = new IgnoreJdReasonWindow
                 {Owner = Window.GetWindow(GetView<JdControl>()), WindowStartupLocation = WindowStartupLocation.CenterOwner};
-            var res = window.ShowDialog();
-            if (res != true) return;
+            if (window.ShowDialog() != true) return;
 
             var remark = window.ReturnValue;
 
@@ -447,8 +446,7 @@ namespace DravaLio.WinPos.ViewModel.Wine
                         return;
                     }
 
-                    var orderStatus = model.OrderStatus;
-                    switch (orderStatus)
+                    switch (model.OrderStatus)
                     {
                         case "COMPLETE":
                             break;

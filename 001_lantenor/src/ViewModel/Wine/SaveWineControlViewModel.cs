@@ -500,8 +500,7 @@ namespace DravaLio.WinPos.ViewModel.Wine
                     .ToArray();
             }
 
-            var tmpCount = query.LongCount();
-            GoodsPageCount = (int)Math.Ceiling((tmpCount * 1.0) / PageSize);
+            GoodsPageCount = (int)Math.Ceiling((query.LongCount() * 1.0) / PageSize);
 
             App.Dispatcher.Invoke(() =>
             {
