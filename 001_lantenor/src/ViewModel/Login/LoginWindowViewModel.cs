@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using DravaLio.Domain.Entity;
 using DravaLio.Domain.Repositories.Device;
